@@ -5,8 +5,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Core;
 using Parse;
-using Core.UX;
-using P31RestKit;
 using System;
 
 public class RideIndiaConfig : Singleton<RideIndiaConfig>
