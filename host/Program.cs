@@ -66,8 +66,12 @@ public static class Program
 		friends.loggedInscores = new List<int>();
 		friends.loggedOutCharacters = new List<Sprite> { new Sprite(), new Sprite(), new Sprite() };
 		friends.loggedOutscores = new List<int> { 5000, 2500, 1000 };
-		new GameObject("CityLeaderboard").AddComponent<CityLeaderboard>();
-		new GameObject("Coupon").AddComponent<Coupon>();
+		foreach (Type holder in new Type[] { typeof(CityLeaderboard), typeof(Coupon) })
+		{
+			GameObject holderObject = new GameObject(holder.Name);
+			holderObject.transform.parent = folder.transform;
+			holderObject.AddComponent(holder);
+		}
 		Find("MainScreen").SetActive(true);
 	}
 
