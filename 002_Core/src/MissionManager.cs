@@ -24,6 +24,40 @@ public class MissionManager : Core.Missions.MissionManagerBase {
 
 		}
 
+		// ValidateParseData accepts only these names. They are filled on every launch, since a
+		// config can arrive on any launch, not only the first.
+		taskTypes.Clear();
+		taskTypes.Add("Jump");
+		taskTypes.Add("Slide");
+		taskTypes.Add("EnableHelmet");
+		taskTypes.Add("CollectCoins");
+		taskTypes.Add("CollectMagnets");
+		taskTypes.Add("UseHelmetWithoutCrashing");
+		taskTypes.Add("DodgeBarriers");
+		taskTypes.Add("SkipTask");
+		taskTypes.Add("SlideAndDestroyObstacles");
+		taskTypes.Add("TakeFlyOvers");
+		taskTypes.Add("UseHearts");
+		taskTypes.Add("HitThief");
+		taskTypes.Add("NewHighScore");
+		taskTypes.Add("MoveLeft");
+		taskTypes.Add("MoveRight");
+		taskTypes.Add("BuyHelmet");
+		taskTypes.Add("SlideUnderTrailer");
+		taskTypes.Add("CrashWithHelmet");
+		taskTypes.Add("Score");
+		taskTypes.Add("CollectHearts");
+		taskTypes.Add("UpgradeMagnetToLevel");
+		taskTypes.Add("UpgradeFlyOverToLevel");
+		taskTypes.Add("UnlockedCharacters");
+		taskTypes.Add("UnlockedVehicles");
+		taskTypes.Add("UpgradeHelmetsToLevel");
+		taskTypes.Add("UnlockedHelmets");
+		taskTypes.Add("UseSaveMe");
+		taskTypes.Add("SlideUnderCop");
+		taskTypes.Add("SpendCoins");
+		taskTypes.Add("AcquireHelmets");
+
 		if (PlayerPrefs.GetInt( "MissionManager.Installed", 0) == 0 ) {
 			OnGameFirstLaunch();
 			PlayerPrefs.SetInt( "MissionManager.Installed", 1 );
@@ -197,40 +231,6 @@ public class MissionManager : Core.Missions.MissionManagerBase {
 		missionsRaw.Add("22","Ride the flyover 5 times in one run,TakeFlyOvers,5,Increment,TRUE,2400,Have 4 unlocked characters,UnlockedCharacters,4,Overwrite,FALSE,9000,Buy 30 Helmets,BuyHelmet,30,Increment,FALSE,2400,CoinMultiplier:MysteryBox");
 		missionsRaw.Add("23","Beat your own High Score!,NewHighScore,1,Increment,FALSE,2500,Slide under cop 50 times,SlideUnderCop,50,Increment,FALSE,2500,Have 4 unlocked vehicles,UnlockedVehicles,4,Overwrite,FALSE,13000,CoinMultiplier:MysteryBox");
 		missionsRaw.Add("24","Use 15 Hearts,UseHearts,15,Increment,FALSE,2600,Collect 20 Magnets,CollectMagnets,5,Increment,FALSE,2600,Have 5 unlocked characters,UnlockedCharacters,5,Overwrite,FALSE,13000,CoinMultiplier:MysteryBox");
-		
-		// The base type list is cleared so repeated first-launch calls leave no duplicates.
-		// ValidateParseData accepts only these names.
-		taskTypes.Clear();
-		taskTypes.Add("Jump");
-		taskTypes.Add("Slide");
-		taskTypes.Add("EnableHelmet");
-		taskTypes.Add("CollectCoins");
-		taskTypes.Add("CollectMagnets");
-		taskTypes.Add("UseHelmetWithoutCrashing");
-		taskTypes.Add("DodgeBarriers");
-		taskTypes.Add("SkipTask");
-		taskTypes.Add("SlideAndDestroyObstacles");
-		taskTypes.Add("TakeFlyOvers");
-		taskTypes.Add("UseHearts");
-		taskTypes.Add("HitThief");
-		taskTypes.Add("NewHighScore");
-		taskTypes.Add("MoveLeft");
-		taskTypes.Add("MoveRight");
-		taskTypes.Add("BuyHelmet");
-		taskTypes.Add("SlideUnderTrailer");
-		taskTypes.Add("CrashWithHelmet");
-		taskTypes.Add("Score");
-		taskTypes.Add("CollectHearts");
-		taskTypes.Add("UpgradeMagnetToLevel");
-		taskTypes.Add("UpgradeFlyOverToLevel");
-		taskTypes.Add("UnlockedCharacters");
-		taskTypes.Add("UnlockedVehicles");
-		taskTypes.Add("UpgradeHelmetsToLevel");
-		taskTypes.Add("UnlockedHelmets");
-		taskTypes.Add("UseSaveMe");
-		taskTypes.Add("SlideUnderCop");
-		taskTypes.Add("SpendCoins");
-		taskTypes.Add("AcquireHelmets");
 		
 		CreateObjectsFromRaw( missionsRaw );
 		
