@@ -104,7 +104,8 @@ public static class Program
 
 	private static GameObject Find(string name)
 	{
-		return GameObject.Find(name) ?? Descendant(folder.transform, name);
+		Transform screen = folder.transform.Find(name);
+		return GameObject.Find(name) ?? (screen != null ? screen.gameObject : Descendant(folder.transform, name));
 	}
 
 	private static GameObject Descendant(Transform parent, string name)
