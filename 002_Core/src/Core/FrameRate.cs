@@ -51,6 +51,7 @@ namespace Core {
 				PlayerPrefs.SetFloat(PlayerPrefsStrings.GAME_VERSION, BuildInfo.Instance.GetVersion());
 				PlayerPrefs.SetInt(PlayerPrefsStrings.BUILD_NUMBER, BuildInfo.Instance.GetBuildNumber());
 				PlayerPrefs.SetInt(PlayerPrefsStrings.NUMBER_OF_FPS_RUNS, 0);
+				numberOfFPSRuns = 0;
 				PlayerPrefs.SetFloat(PlayerPrefsStrings.MAX_FPS, 0.0f);
 				PlayerPrefs.SetFloat(PlayerPrefsStrings.MIN_FPS, 0.0f);
 			}
@@ -72,7 +73,7 @@ namespace Core {
 		
 		private void Update() 
 		{
-			if (numberOfFPSRuns > 10) 
+			if (numberOfFPSRuns >= 10) 
 			{
 				GetComponent<FrameRate>().enabled = false;
 				return;
@@ -147,7 +148,7 @@ namespace Core {
 				return;
 			}
 		
-			if (numberOfFPSRuns > 10) 
+			if (numberOfFPSRuns >= 10) 
 			{
 				return;
 			}
