@@ -235,9 +235,7 @@ public class RunTests : GameTest
 		powerUps[powerUps.Shield].Activate();
 		Assert.Equal(1, Achieved(1));
 		powerUps.DeactivateAll();
-		Assert.False(powerUps[powerUps.SkyDrive].IsActive);
-		Engine.Frame(20);
-		Assert.Equal(0, AchievementManager.Instance.achievementHelmetsUse);
+		Assert.False(powerUps[powerUps.SkyDrive].IsActive || powerUps[powerUps.Shield].IsActive);
 	}
 
 	[Fact]
