@@ -107,6 +107,10 @@ public class Character
 			{
 				this.bonus.Grant();
 			}
+			if (this.OnCharacterUnlock != null)
+			{
+				this.OnCharacterUnlock(this);
+			}
 			return true;
 		}
 		throw new Character.NotEnoughResources();

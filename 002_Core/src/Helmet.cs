@@ -111,6 +111,10 @@ public class Helmet
             {
                 bonus.Grant();
             }
+            if (OnHelmetUnlock != null)
+            {
+                OnHelmetUnlock(this);
+            }
             return true;
         }
         else

@@ -84,6 +84,8 @@ public class Vehicle
 			// returns early.
 			if (bonus != null)
 				bonus.Grant ();
+			if (OnVehicleUnlock != null)
+				OnVehicleUnlock (this);
 			
 			return true;
 		}
