@@ -183,7 +183,7 @@ public class Wallet : Singleton<Wallet>
 			}
 			else
 			{
-				Metrics.Instance.HelmetsUsed -= helmetCount - value;
+				Metrics.Instance.HelmetsUsed += helmetCount - value;
 			}
 			
 			helmetCount = value;
