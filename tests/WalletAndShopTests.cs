@@ -6,14 +6,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class WalletAndShopTests : GameTest, IDisposable
+public class WalletAndShopTests : GameTest
 {
-	// HelmetScreen stays on this static event, which a device loses at quit.
-	public void Dispose()
-	{
-		typeof(Wallet).GetField("OnHelmetCountChanged", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-	}
-
 	// As the host loads a screen (under a canvas here, whose Animator the UI tutorial drives).
 	private static T Build<T>() where T : MonoBehaviour
 	{

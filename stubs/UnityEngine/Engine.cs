@@ -13,6 +13,7 @@ namespace UnityEngine
 		private static HashSet<Component> awoken = new HashSet<Component>();
 		private static HashSet<Component> started = new HashSet<Component>();
 		private static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		private static HashSet<Type> loaded = new HashSet<Type>();
 
 		// Runs one frame: pending Starts, then Update, then LateUpdate.
 		public static void Frame(float deltaTime)
@@ -47,8 +48,8 @@ namespace UnityEngine
 		}
 
 		// Quits as the player does: OnApplicationQuit, then every object is destroyed, then
-		// PlayerPrefs are saved. What lived only in the process (the services' listeners, touches)
-		// goes with it.
+		// PlayerPrefs are saved. What lived only in the process (the static events of the scripts
+		// and the services' listeners, touches) goes with it.
 		public static void Quit()
 		{
 			foreach (MonoBehaviour behaviour in Running())
@@ -60,6 +61,10 @@ namespace UnityEngine
 			awoken.Clear();
 			started.Clear();
 			PlayerPrefs.Save();
+			foreach (Type type in loaded)
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (typeof(Delegate).IsAssignableFrom(field.FieldType))
+						field.SetValue(null, null);
 			Input.touches = new Touch[0];
 			Prime31.GoogleIABManager.ProcessEnded();
 			UTNotifications.Manager.ProcessEnded();
@@ -84,6 +89,7 @@ namespace UnityEngine
 
 		internal static void Wake(Component component)
 		{
+			loaded.Add(component.GetType());
 			if (awoken.Add(component))
 				Send(component, "Awake");
 			Behaviour behaviour = component as Behaviour;
