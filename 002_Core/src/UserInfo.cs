@@ -211,7 +211,7 @@ public class UserInfo : Singleton<UserInfo>
 			long helmetsUsed = Metrics.Instance.HelmetsUsed;
 			string currentCharacter = CharacterManager.Instance.SelectedCharacter.Name;
 			string currentVehicle = VehicleManager.Instance.SelectedVehicle.Name;
-			string currentHelmet = VehicleManager.Instance.SelectedVehicle.Name;
+			string currentHelmet = HelmetManager.Instance.SelectedHelmet.Name;
 			long helmetsInWallet = Wallet.Instance.HelmetCount;
 			
 			ulong prevNumberOfRuns = 0;
