@@ -98,8 +98,12 @@ public class CityLeaderboard : MonoBehaviour
 			{
 				if (!userInfoTask.IsFaulted)
 				{
+					this.playerNames.Clear();
+					this.highScores.Clear();
 					foreach (ParseObject parseObject in userInfoTask.Result)
 					{
+						this.playerNames.Add(parseObject.Get<string>("facebookID"));
+						this.highScores.Add(parseObject.Get<ulong>("highScore"));
 						CityLeaderboard leaderboard = this;
 						// Builds "facebookID,highScore" pairs joined by ':', e.g. "a,900:b,750:".
 						// The trailing ':' is trimmed below.
