@@ -23,6 +23,7 @@ public static class Program
 	};
 
 	private static GameObject folder;
+	private static readonly List<GameObject> others = new List<GameObject>();
 
 	public static void Main()
 	{
@@ -66,8 +67,8 @@ public static class Program
 		friends.loggedInscores = new List<int>();
 		friends.loggedOutCharacters = new List<Sprite> { new Sprite(), new Sprite(), new Sprite() };
 		friends.loggedOutscores = new List<int> { 5000, 2500, 1000 };
-		new GameObject("CityLeaderboard").AddComponent<CityLeaderboard>();
-		new GameObject("Coupon").AddComponent<Coupon>();
+		others.Add(new GameObject("CityLeaderboard").AddComponent<CityLeaderboard>().gameObject);
+		others.Add(new GameObject("Coupon").AddComponent<Coupon>().gameObject);
 		Find("MainScreen").SetActive(true);
 	}
 
@@ -137,6 +138,8 @@ public static class Program
 			return;
 		}
 		GameObject target = words[0] == "call" ? GameObject.Find(words[1]) : Find(words[1]);
+		if (target == null && words[0] != "call")
+			target = others.Find(o => o.name == words[1]);
 		if (target == null)
 		{
 			Console.WriteLine("No object named " + words[1]);
