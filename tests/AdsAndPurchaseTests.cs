@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using Parse;
 using Prime31;
 using UnityEngine;
@@ -11,57 +9,14 @@ using Xunit;
 
 public class AdsAndPurchaseTests : GameTest
 {
-	// The scene's part, as the host builds it: MainScreen with its inspector fields filled.
+	// The main screen shown as at start, after two frames.
 	private static MainScreen ShowMainScreen()
 	{
-		GameObject screen = new GameObject("MainScreen");
-		screen.SetActive(false);
-		MainScreen main = screen.AddComponent<MainScreen>();
-		foreach (FieldInfo field in typeof(MainScreen).GetFields(BindingFlags.Public | BindingFlags.Instance))
-		{
-			if (field.FieldType == typeof(GameObject))
-				field.SetValue(main, new GameObject(field.Name));
-			else if (field.FieldType == typeof(Text))
-				field.SetValue(main, new GameObject(field.Name).AddComponent<Text>());
-		}
-		main.helmetIconList = Enumerable.Range(0, 5).Select(i => new Sprite()).ToArray();
-		screen.SetActive(true);
+		MainScreen main = BuildScreen<MainScreen>();
+		main.gameObject.SetActive(true);
 		Engine.Frame(1 / 30f);
 		Engine.Frame(1 / 30f);
 		return main;
-	}
-
-	// The remote config as the Parse server hands it out; PARSE_DATA is cleared before any frame runs.
-	private static ParseConfig RemoteConfig(string config)
-	{
-		string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-		File.WriteAllText(path, "{ \"config\": " + config + ", \"classes\": {} }");
-		Environment.SetEnvironmentVariable("PARSE_DATA", path);
-		try
-		{
-			return ParseConfig.GetAsync().Result;
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("PARSE_DATA", null);
-			File.Delete(path);
-		}
-	}
-
-	private static string Printed(Action action)
-	{
-		TextWriter console = Console.Out;
-		StringWriter printed = new StringWriter();
-		Console.SetOut(printed);
-		try
-		{
-			action();
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		return printed.ToString();
 	}
 
 	[Fact]

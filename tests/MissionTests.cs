@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Core.Missions;
@@ -25,21 +24,13 @@ public class MissionTests : GameTest
 		Dictionary<string, string> missions = new Dictionary<string, string> { { key, mission } };
 		if (key2 != null)
 			missions.Add(key2, mission2);
-		string path = Path.Combine(Path.GetTempPath(), "missions-" + Guid.NewGuid() + ".json");
-		File.WriteAllText(path, JsonSerializer.Serialize(new { config = new { Missions = missions } }));
-		Environment.SetEnvironmentVariable("PARSE_DATA", path);
-		try { return ParseConfig.GetAsync().Result; }
-		finally { Environment.SetEnvironmentVariable("PARSE_DATA", null); File.Delete(path); }
+		return RemoteConfig(JsonSerializer.Serialize(new { Missions = missions }));
 	}
 
-	private static string[] Printed(Action action)
+	// The PlayGames lines the action prints.
+	private static string[] PlayGamesLines(Action action)
 	{
-		StringWriter output = new StringWriter();
-		TextWriter original = Console.Out;
-		Console.SetOut(output);
-		try { action(); }
-		finally { Console.SetOut(original); }
-		return output.ToString().Split('\n').Where(l => l.StartsWith("PlayGames")).Select(l => l.Trim()).ToArray();
+		return Printed(action).Split('\n').Where(l => l.StartsWith("PlayGames")).Select(l => l.Trim()).ToArray();
 	}
 
 	private static GameObject Child(GameObject parent, string path)
@@ -305,7 +296,7 @@ public class MissionTests : GameTest
 		AchievementManager.Instance.achievementScore = 5000;
 		Engine.Frame(1 / 30f);
 		Assert.Empty(Social.Reported);
-		Assert.Equal(new[] { "PlayGames: achievements shown" }, Printed(() => new GameObject("HonorsScreen").AddComponent<HonorsScreen>().OnAchievementsClicked()));
+		Assert.Equal(new[] { "PlayGames: achievements shown" }, PlayGamesLines(() => new GameObject("HonorsScreen").AddComponent<HonorsScreen>().OnAchievementsClicked()));
 	}
 
 	[Fact]
@@ -315,7 +306,7 @@ public class MissionTests : GameTest
 		GameObject main = new GameObject("MainScreen");
 		main.SetActive(false);
 
-		string[] printed = Printed(() =>
+		string[] printed = PlayGamesLines(() =>
 		{
 			new GameObject("HonorsScreen").AddComponent<HonorsScreen>().OnLeadersClicked();
 			main.AddComponent<MainScreen>().OnLeadersClicked();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Core;
 using UnityEngine;
 using Xunit;
@@ -33,23 +32,6 @@ public class RunTests : GameTest
 	private static long Achieved(int task)
 	{
 		return MissionManager.Instance.CurrentMission.tasks[task].Achieved;
-	}
-
-	// The remote config as the Parse server serves it.
-	private static Parse.ParseConfig Config(string levels)
-	{
-		string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-		File.WriteAllText(path, "{\"config\": {\"Levels\": {" + levels + "}}, \"classes\": {}}");
-		Environment.SetEnvironmentVariable("PARSE_DATA", path);
-		try
-		{
-			return Parse.ParseConfig.GetAsync().Result;
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("PARSE_DATA", null);
-			File.Delete(path);
-		}
 	}
 
 	// Two seconds of a run at frames of dt.
@@ -242,7 +224,7 @@ public class RunTests : GameTest
 	public void GetPowerUpFollowsTheLevelWithinTheCaps()
 	{
 		Boot();
-		LevelManager.Instance.UpdateLevelDetails(Config("\"Level1\": \"MAG:0/HRT:1/MST:0\", \"Level2\": \"MAG:0/HRT:0/MST:1\""));
+		LevelManager.Instance.UpdateLevelDetails(RemoteConfig("{ \"Levels\": { \"Level1\": \"MAG:0/HRT:1/MST:0\", \"Level2\": \"MAG:0/HRT:0/MST:1\" } }"));
 		LevelManager.Instance.OnScoreBoardDisplay();
 		LevelManager.Instance.HeartCount = 1;
 		PowerUpManager powerUps = PowerUpManager.Instance;
@@ -294,7 +276,7 @@ public class RunTests : GameTest
 	{
 		Boot();
 		LevelManager levels = LevelManager.Instance;
-		levels.UpdateLevelDetails(Config("\"Level1\": \"S:2.5/D:25/C:2:8/SKY:3/POW:4/MAG:0.7/HRT:0.2/MST:0.3/\", \"Level2\": \"S:4/D:50/X:1\""));
+		levels.UpdateLevelDetails(RemoteConfig("{ \"Levels\": { \"Level1\": \"S:2.5/D:25/C:2:8/SKY:3/POW:4/MAG:0.7/HRT:0.2/MST:0.3/\", \"Level2\": \"S:4/D:50/X:1\" } }"));
 		Assert.Equal(7, levels.Levels);
 		Assert.Equal(2.5f, PlayerPrefs.GetFloat("Level1Speed"));
 
@@ -305,7 +287,7 @@ public class RunTests : GameTest
 		Assert.Equal(new[] { 25f, 50f }, levels.Distance);
 		Assert.Equal(new[] { 2, 8, 3, 4 }, new[] { levels.ComboSubsetStart[0], levels.ComboSubsetEnd[0], levels.SkyDriveCount[0], levels.PowerUpCount[0] });
 		Assert.Equal(new[] { 0.7f, 0.2f, 0.3f }, new[] { levels.MagnetProbability[0], levels.HeartProbability[0], levels.MysteryBoxProbability[0] });
-		Assert.Throws<FormatException>(() => levels.UpdateLevelDetails(Config("\"Level1\": \"D:2.5\"")));
+		Assert.Throws<FormatException>(() => levels.UpdateLevelDetails(RemoteConfig("{ \"Levels\": { \"Level1\": \"D:2.5\" } }")));
 		Assert.Throws<ArgumentNullException>(() => levels.UpdateLevelDetails(null));
 	}
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -18,38 +17,10 @@ public class ScreenTests : GameTest
 		return holder.AddComponent<T>();
 	}
 
-	// As the host builds a screen: each field a child object of its kind, sprites in the list.
-	private static T Screen<T>() where T : Component
-	{
-		T screen = Put<T>(typeof(T).Name);
-		foreach (FieldInfo field in typeof(T).GetFields())
-		{
-			Type type = field.FieldType;
-			if (type == typeof(Sprite[]))
-				field.SetValue(screen, new[] { new Sprite(), new Sprite(), new Sprite() });
-			else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
-			{
-				GameObject part = new GameObject(field.Name);
-				part.transform.parent = screen.transform;
-				field.SetValue(screen, type == typeof(GameObject) ? (object)part : part.AddComponent(type));
-			}
-		}
-		return screen;
-	}
-
 	private static void Frames(int count = 1, float step = 1 / 30f)
 	{
 		for (int i = 0; i < count; i++)
 			Engine.Frame(step);
-	}
-
-	private static string Printed(Action action)
-	{
-		TextWriter console = Console.Out, printed = new StringWriter();
-		Console.SetOut(printed);
-		try { action(); }
-		finally { Console.SetOut(console); }
-		return printed.ToString();
 	}
 
 	// The honours screen shown, its FBInit with the logged-out friends and the distance reference.
@@ -69,7 +40,7 @@ public class ScreenTests : GameTest
 		Boot();
 		MysteryBoxManager.Instance.AddAMysteryBox(new MysteryBox(600, 0, 0));
 		PlayerPrefs.SetInt("MainScreen", 1);
-		MainScreen screen = Screen<MainScreen>();
+		MainScreen screen = BuildScreen<MainScreen>();
 		screen.TutorialPanel.SetActive(false);
 
 		string printed = Printed(() => screen.gameObject.SetActive(true));
@@ -92,7 +63,7 @@ public class ScreenTests : GameTest
 		Assert.True(screen.TutorialPanel.activeSelf);
 
 		Restart();
-		screen = Screen<MainScreen>();
+		screen = BuildScreen<MainScreen>();
 		screen.gameObject.SetActive(true);
 		Frames();
 		Assert.False(screen.TutorialPanel.activeSelf);
@@ -105,7 +76,7 @@ public class ScreenTests : GameTest
 		Engine.Quit();
 		PlayerPrefs.SetInt("MissionManager.CurrentMissionID", 4);
 		Boot();
-		MainScreen screen = Screen<MainScreen>();
+		MainScreen screen = BuildScreen<MainScreen>();
 		screen.gameObject.SetActive(true);
 		screen.notEnoughResources.SetActive(false);
 		var buyHelmet = MissionManager.Instance.CurrentMission.tasks.Single(t => t.Type == "BuyHelmet");
@@ -126,8 +97,8 @@ public class ScreenTests : GameTest
 	public void ButtonsSendTheirAnalyticsEvents()
 	{
 		Boot();
-		MainScreen main = Screen<MainScreen>();
-		ScoreBoardScreen score = Screen<ScoreBoardScreen>();
+		MainScreen main = BuildScreen<MainScreen>();
+		ScoreBoardScreen score = BuildScreen<ScoreBoardScreen>();
 		main.gameObject.SetActive(true);
 		score.gameObject.SetActive(true);
 
@@ -150,8 +121,8 @@ public class ScreenTests : GameTest
 	public void PanelsCloseAndAlertRefusesAnUnassignedField()
 	{
 		Boot();
-		AlertScreen alert = Screen<AlertScreen>();
-		MainScreenHighScore highScore = Screen<MainScreenHighScore>();
+		AlertScreen alert = BuildScreen<AlertScreen>();
+		MainScreenHighScore highScore = BuildScreen<MainScreenHighScore>();
 		alert.gameObject.SetActive(true);
 		highScore.gameObject.SetActive(true);
 		alert.OnCloseClicked();
@@ -159,7 +130,7 @@ public class ScreenTests : GameTest
 		Assert.False(alert.alertScreen.activeSelf);
 		Assert.False(highScore.gameObject.activeSelf);
 
-		alert = Screen<AlertScreen>();
+		alert = BuildScreen<AlertScreen>();
 		alert.closeButton = null;
 		Assert.Equal("AlertScreen:alertScreenCloseButton", Assert.Throws<NullReferenceException>(() => alert.gameObject.SetActive(true)).Message);
 	}
@@ -168,11 +139,11 @@ public class ScreenTests : GameTest
 	public void MissionScreenScalesDownOnShorterScreens()
 	{
 		Boot();
-		MissionScreenResize tall = Screen<MissionScreenResize>();
+		MissionScreenResize tall = BuildScreen<MissionScreenResize>();
 		tall.gameObject.SetActive(true);
 		Assert.Equal(new Vector2(-4, -574), ((RectTransform)tall.Task.transform).anchoredPosition);
 
-		MissionScreenResize shorter = Screen<MissionScreenResize>();
+		MissionScreenResize shorter = BuildScreen<MissionScreenResize>();
 		UnityEngine.Screen.SetResolution(768, 1024, true);
 		try { shorter.gameObject.SetActive(true); }
 		finally { UnityEngine.Screen.SetResolution(1080, 1920, true); }
@@ -256,7 +227,7 @@ public class ScreenTests : GameTest
 	{
 		Boot();
 		FBInit honors = Honors();
-		InGameFriendImage friend = Screen<InGameFriendImage>();
+		InGameFriendImage friend = BuildScreen<InGameFriendImage>();
 		friend.gameObject.SetActive(true);
 		Image image = friend.image.GetComponent<Image>();
 		Assert.Same(honors.loggedOutCharacters[2], image.sprite);

@@ -125,12 +125,8 @@ public class ServerTests : GameTest, IDisposable
 		Assert.Equal("1.5351", ForceUpdate.Instance.GetVersionString());
 		Assert.Contains(Macros.FORCED_UPDATE_LOCAL_NOTIFICATION_ID, UTNotifications.Manager.Instance.Scheduled.Keys);
 
-		TextWriter console = Console.Out;
-		StringWriter output = new StringWriter();
-		Console.SetOut(output);
-		new GameObject("ForcedUpdateScreen").AddComponent<ForcedUpdateScreen>().OnUpgradeTapped();
-		Console.SetOut(console);
-		Assert.Contains("Application.OpenURL: https://play.google.com/store/apps/details?id=", output.ToString());
+		string printed = Printed(() => new GameObject("ForcedUpdateScreen").AddComponent<ForcedUpdateScreen>().OnUpgradeTapped());
+		Assert.Contains("Application.OpenURL: https://play.google.com/store/apps/details?id=", printed);
 
 		UTNotifications.Manager.Instance.CancelAllNotifications();
 		ForceUpdate.Instance.SetForceUpdate(true, false, 1.6f, 0);
@@ -161,13 +157,11 @@ public class ServerTests : GameTest, IDisposable
 		Assert.Equal(1, PlayerPrefs.GetInt("AdPolicyManager.IsSaveMeAdEnabled"));
 		Assert.Equal(2, PlayerPrefs.GetInt(MissionManager.PlayerPrefsStrings.RAW_MISSION_COUNT));
 
-		Serve(@"'config': { 'AdManager': { 'Unity': true }, 'AdPolicyManager': { 'Other': 1 }, 'Missions': { '0': '" + Mission + @"', '2': '" + Mission + @"' } }");
-		config = ParseConfig.GetAsync().Result;
+		config = RemoteConfig("{ \"AdManager\": { \"Unity\": true }, \"AdPolicyManager\": { \"Other\": 1 }, \"Missions\": { \"0\": \"" + Mission + "\", \"2\": \"" + Mission + "\" } }");
 		Assert.False(AdManager.Instance.ValidateParseData(config));
 		Assert.False(AdPolicyManager.Instance.ValidateParseData(config));
 		Assert.False(MissionManager.Instance.ValidateParseData(config));
-		Serve(@"'config': { 'Missions': { '0': '" + Mission.Replace(",Jump,", ",Fly,") + @"' } }");
-		Assert.False(MissionManager.Instance.ValidateParseData(ParseConfig.GetAsync().Result));
+		Assert.False(MissionManager.Instance.ValidateParseData(RemoteConfig("{ \"Missions\": { \"0\": \"" + Mission.Replace(",Jump,", ",Fly,") + "\" } }")));
 	}
 
 	[Fact]

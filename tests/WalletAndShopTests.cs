@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Core.Missions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,33 +7,6 @@ using Xunit;
 
 public class WalletAndShopTests : GameTest
 {
-	// As the host loads a screen (under a canvas here, whose Animator the UI tutorial drives).
-	private static T Build<T>() where T : MonoBehaviour
-	{
-		GameObject folder = new GameObject("UI Screens Folder");
-		folder.transform.parent = new GameObject("Canvas").transform;
-		GameObject screen = new GameObject(typeof(T).Name);
-		screen.SetActive(false);
-		screen.transform.parent = folder.transform;
-		T component = screen.AddComponent<T>();
-		foreach (FieldInfo field in typeof(T).GetFields())
-		{
-			if (field.FieldType.IsArray)
-				field.SetValue(component, Enumerable.Range(0, 5).Select(i => Part(screen, field.Name + i)).ToArray());
-			else
-				field.SetValue(component, field.FieldType == typeof(Text) ? Part(screen, field.Name).AddComponent<Text>() : (object)Part(screen, field.Name));
-		}
-		screen.SetActive(true);
-		return component;
-	}
-
-	private static GameObject Part(GameObject owner, string name)
-	{
-		GameObject part = new GameObject(name);
-		part.transform.parent = owner.transform;
-		return part;
-	}
-
 	private static void Swipe(float fromX, float y, float toX)
 	{
 		Input.touches = new[] { new Touch { phase = TouchPhase.Began, position = new Vector2(fromX, y) }, new Touch { phase = TouchPhase.Ended, position = new Vector2(toX, y) } };
@@ -213,7 +185,8 @@ public class WalletAndShopTests : GameTest
 	public void RiderScreenShowsAndSelectsOrBuys()
 	{
 		Boot();
-		CharacterScreen screen = Build<CharacterScreen>();
+		CharacterScreen screen = BuildScreen<CharacterScreen>();
+		screen.gameObject.SetActive(true);
 		Assert.True(screen.characterSelectionCircle[0].activeInHierarchy && !screen.characterSelectOrCostButton.activeInHierarchy);
 
 		screen.OnCharacterFocus(3);
@@ -235,7 +208,8 @@ public class WalletAndShopTests : GameTest
 	public void RiderSwipesAboveTheBottomFifthMoveTheFocusOneAndWrap()
 	{
 		Boot();
-		CharacterScreen riders = Build<CharacterScreen>();
+		CharacterScreen riders = BuildScreen<CharacterScreen>();
+		riders.gameObject.SetActive(true);
 		Swipe(500, 1000, 600);
 		Assert.Equal("Bat-Man", riders.characterName.text);
 		Swipe(600, 1000, 500);
@@ -248,7 +222,8 @@ public class WalletAndShopTests : GameTest
 	public void RiderScreenAdvancesTheUiTutorialAtSteps2And3()
 	{
 		Boot();
-		CharacterScreen screen = Build<CharacterScreen>();
+		CharacterScreen screen = BuildScreen<CharacterScreen>();
+		screen.gameObject.SetActive(true);
 		Button sardar = Part(screen.characterPanel, "Sardar").AddComponent<Button>(), teenBoy = Part(screen.characterPanel, "TeenBoy").AddComponent<Button>();
 		Animator animator = screen.transform.parent.parent.GetComponent<Animator>();
 		GameStateManager.Instance.InUiTutorial = true;
@@ -266,7 +241,8 @@ public class WalletAndShopTests : GameTest
 	{
 		Boot();
 		Task[] tasks = OnMission(4); // Buy 2 Helmets
-		HelmetScreen screen = Build<HelmetScreen>();
+		HelmetScreen screen = BuildScreen<HelmetScreen>();
+		screen.gameObject.SetActive(true);
 		Engine.Frame(1 / 30f);
 		Assert.Equal(new[] { "Route 66", "5", "300" }, new[] { screen.helmetName.text, screen.helmetCount.text, screen.helmetAddCost.text });
 		Assert.True(screen.greenHelmetModels[0].activeInHierarchy && screen.helmetAddButton.activeInHierarchy);
@@ -294,7 +270,8 @@ public class WalletAndShopTests : GameTest
 	{
 		Boot();
 		Wallet.Instance.HeartCount -= 1;
-		FTUEProfileScreen screen = Build<FTUEProfileScreen>();
+		FTUEProfileScreen screen = BuildScreen<FTUEProfileScreen>();
+		screen.gameObject.SetActive(true);
 		Assert.Equal(new[] { "3300", "9", "300" }, new[] { screen.coinCount.text, screen.heartCount.text, screen.helmetCost.text });
 	}
 }
