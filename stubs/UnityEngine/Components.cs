@@ -48,9 +48,7 @@ namespace UnityEngine
 
 		public float GetFloat(string name)
 		{
-			float value;
-			floats.TryGetValue(name, out value);
-			return value;
+			return floats.GetValueOrDefault(name);
 		}
 	}
 
@@ -71,9 +69,7 @@ namespace UnityEngine
 
 		public int GetInteger(string name)
 		{
-			int value;
-			integers.TryGetValue(name, out value);
-			return value;
+			return integers.GetValueOrDefault(name);
 		}
 
 		public void SetBool(string name, bool value)
@@ -83,9 +79,7 @@ namespace UnityEngine
 
 		public bool GetBool(string name)
 		{
-			bool value;
-			bools.TryGetValue(name, out value);
-			return value;
+			return bools.GetValueOrDefault(name);
 		}
 	}
 
