@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -49,17 +50,32 @@ public static class Program
 	}
 
 	// Each screen is a component on an inactive object named after it, its inspector fields filled
-	// before the object is activated; MainScreen is the one shown at start.
-	private static void LoadScene()
+	// before the object is activated (a field that stands for another screen is that screen, and the
+	// children the scripts look up by name are there); MainScreen is the one shown at start. The
+	// folder sits under the "Canvas", whose Animator the UI tutorial drives.
+	public static void LoadScene()
 	{
 		folder = new GameObject("UI Screens Folder");
+		folder.transform.parent = new GameObject("Canvas").transform;
+		List<Component> loaded = new List<Component>();
 		foreach (Type screen in screens)
 		{
 			GameObject screenObject = new GameObject(screen.Name);
 			screenObject.SetActive(false);
 			screenObject.transform.parent = folder.transform;
-			Fill(screenObject.AddComponent(screen));
+			loaded.Add(screenObject.AddComponent(screen));
 		}
+		Find("MainScreen").GetComponent<MainScreen>().forcedUpdateScreen = Find("ForcedUpdateScreen");
+		MissionTaskCompletePopUp popUp = Find("MissionTaskCompletePopUp").GetComponent<MissionTaskCompletePopUp>();
+		popUp.MissionTaskComplete = Find("MissionTaskComplete");
+		popUp.MissionSetComplete = Find("MissionSetCompletedScreen");
+		foreach (Component screen in loaded)
+			Fill(screen);
+		Part(popUp.MissionTaskComplete.transform, typeof(Text), "Mission");
+		Part(((GameObject)Part(popUp.MissionSetComplete.transform, typeof(GameObject), "MissionSet")).transform, typeof(Text), "Number");
+		Transform characterPanel = Find("CharacterScreen").GetComponent<CharacterScreen>().characterPanel.transform;
+		Part(characterPanel, typeof(Button), "Sardar");
+		Part(characterPanel, typeof(Button), "TeenBoy");
 		FBInit friends = Find("HonorsScreen").AddComponent<FBInit>();
 		Fill(friends);
 		friends.loggedInCharacters = new List<Sprite>();
@@ -75,7 +91,7 @@ public static class Program
 		Find("MainScreen").SetActive(true);
 	}
 
-	private static void Fill(Component component)
+	public static void Fill(Component component)
 	{
 		foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
 		{
@@ -106,7 +122,7 @@ public static class Program
 		return part.AddComponent(type);
 	}
 
-	private static GameObject Find(string name)
+	public static GameObject Find(string name)
 	{
 		Transform screen = folder.transform.Find(name);
 		return GameObject.Find(name) ?? (screen != null ? screen.gameObject : Descendant(folder.transform, name));
@@ -160,16 +176,16 @@ public static class Program
 	// A tap on a button: calls the method on the object's components that have it.
 	private static void Call(GameObject target, string method, string argument)
 	{
-		int number;
-		object[] arguments = argument == null ? new object[0]
-			: int.TryParse(argument, out number) ? new object[] { number } : new object[] { argument };
+		int count = argument == null ? 0 : 1;
 		bool called = false;
 		foreach (Component component in target.GetComponents<Component>())
 		{
 			MethodInfo found = component.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-			if (found == null || found.GetParameters().Length != arguments.Length)
+			if (found == null || found.GetParameters().Length != count)
 				continue;
 			called = true;
+			object[] arguments = count == 0 ? new object[0]
+				: new object[] { Convert.ChangeType(argument, found.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
 			object result = found.Invoke(component, arguments);
 			if (found.ReturnType != typeof(void))
 				Console.WriteLine(method + ": " + result);

@@ -12,7 +12,7 @@ public class AdsAndPurchaseTests : GameTest
 	// The main screen shown as at start, after two frames.
 	private static MainScreen ShowMainScreen()
 	{
-		MainScreen main = BuildScreen<MainScreen>();
+		MainScreen main = SceneScreen<MainScreen>();
 		main.gameObject.SetActive(true);
 		Engine.Frame(1 / 30f);
 		Engine.Frame(1 / 30f);

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Parse;
 using UnityEngine;
 using Xunit;
@@ -66,49 +65,11 @@ public abstract class GameTest
 		}
 	}
 
-	// A menu screen as host/Program.cs LoadScene and Fill build it: the component on an inactive object
-	// named after it in "UI Screens Folder" (here under a "Canvas", whose Animator the UI tutorial drives),
-	// each GameObject, component and sprite field filled, arrays with five. The test activates it.
-	protected static T BuildScreen<T>() where T : Component
+	// A menu screen of the scene that host/Program.cs loads, once a start (MainScreen shown, the others hidden).
+	protected static T SceneScreen<T>() where T : Component
 	{
-		GameObject folder = new GameObject("UI Screens Folder");
-		folder.transform.parent = new GameObject("Canvas").transform;
-		GameObject screen = new GameObject(typeof(T).Name);
-		screen.SetActive(false);
-		screen.transform.parent = folder.transform;
-		T component = screen.AddComponent<T>();
-		foreach (FieldInfo field in typeof(T).GetFields())
-		{
-			Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
-			if (type != typeof(Sprite) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
-				continue;
-			if (field.FieldType.IsArray)
-			{
-				Array items = Array.CreateInstance(type, 5);
-				for (int i = 0; i < items.Length; i++)
-					items.SetValue(Part(screen, type, field.Name + i), i);
-				field.SetValue(component, items);
-			}
-			else
-			{
-				field.SetValue(component, Part(screen, type, field.Name));
-			}
-		}
-		return component;
-	}
-
-	protected static GameObject Part(GameObject owner, string name)
-	{
-		GameObject part = new GameObject(name);
-		part.transform.parent = owner.transform;
-		return part;
-	}
-
-	private static object Part(GameObject owner, Type type, string name)
-	{
-		if (type == typeof(Sprite))
-			return new Sprite();
-		GameObject part = Part(owner, name);
-		return type == typeof(GameObject) ? (object)part : part.AddComponent(type);
+		if (GameObject.Find("Canvas") == null)
+			Program.LoadScene();
+		return Program.Find(typeof(T).Name).GetComponent<T>();
 	}
 }

@@ -33,17 +33,6 @@ public class MissionTests : GameTest
 		return Printed(action).Split('\n').Where(l => l.StartsWith("PlayGames")).Select(l => l.Trim()).ToArray();
 	}
 
-	private static GameObject Child(GameObject parent, string path)
-	{
-		foreach (string name in path.Split('/'))
-		{
-			GameObject child = new GameObject(name);
-			child.transform.parent = parent.transform;
-			parent = child;
-		}
-		return parent;
-	}
-
 	[Fact]
 	public void CompletingAMissionQueuesABoxKeepsTheMultiplierAndLoadsTheNext()
 	{
@@ -239,22 +228,17 @@ public class MissionTests : GameTest
 	public void PopUpsShowTheTaskAndTheMissionNumberAndHide()
 	{
 		Boot();
-		GameObject popUps = new GameObject("MissionTaskCompletePopUp");
-		popUps.SetActive(false);
-		MissionTaskCompletePopUp popUp = popUps.AddComponent<MissionTaskCompletePopUp>();
-		GameObject task = popUp.MissionTaskComplete = Child(popUps, "MissionTaskComplete");
-		GameObject set = popUp.MissionSetComplete = Child(popUps, "MissionSetComplete");
-		Text text = Child(task, "Mission").GetComponent<Text>();
-		Text number = Child(set, "MissionSet/Number").GetComponent<Text>();
+		MissionTaskCompletePopUp popUp = SceneScreen<MissionTaskCompletePopUp>();
+		GameObject task = popUp.MissionTaskComplete, set = popUp.MissionSetComplete;
 
-		popUps.SetActive(true);
+		popUp.gameObject.SetActive(true);
 		Assert.False(task.activeSelf || set.activeSelf);
 		popUp.MissionTaskCompletedPopUp("Jump 3 times");
 		popUp.MissionSetCompletedPopUp("1");
 
 		Assert.True(task.activeSelf && set.activeSelf);
-		Assert.Equal(("Jump 3 times", "1"), (text.text, number.text));
-		task.AddComponent<MissionTaskComplete>().Disable();
+		Assert.Equal(("Jump 3 times", "1"), (task.transform.Find("Mission").GetComponent<Text>().text, set.transform.Find("MissionSet/Number").GetComponent<Text>().text));
+		task.GetComponent<MissionTaskComplete>().Disable();
 		Assert.False(task.activeSelf);
 	}
 

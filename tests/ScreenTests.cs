@@ -23,15 +23,12 @@ public class ScreenTests : GameTest
 			Engine.Frame(step);
 	}
 
-	// The honours screen shown, its FBInit with the logged-out friends and the distance reference.
+	// The honours screen shown, with its FBInit.
 	private static FBInit Honors()
 	{
-		FBInit init = Put<FBInit>("HonorsScreen", new GameObject("UI Screens Folder").transform);
-		init.loggedOutCharacters = new List<Sprite> { new Sprite(), new Sprite(), new Sprite() };
-		init.loggedOutscores = new List<int> { 5000, 2500, 1000 };
-		init.distanceReference = new GameObject("DistanceReferenceHS");
-		init.gameObject.SetActive(true);
-		return init;
+		HonorsScreen honors = SceneScreen<HonorsScreen>();
+		honors.gameObject.SetActive(true);
+		return honors.GetComponent<FBInit>();
 	}
 
 	[Fact]
@@ -40,12 +37,14 @@ public class ScreenTests : GameTest
 		Boot();
 		MysteryBoxManager.Instance.AddAMysteryBox(new MysteryBox(600, 0, 0));
 		PlayerPrefs.SetInt("MainScreen", 1);
-		MainScreen screen = BuildScreen<MainScreen>();
+		Core.ForceUpdate.Instance.SetForceUpdate(true, false, 1.5f, 350);
+		MainScreen screen = null;
+
+		string printed = Printed(() => screen = SceneScreen<MainScreen>());
 		screen.TutorialPanel.SetActive(false);
 
-		string printed = Printed(() => screen.gameObject.SetActive(true));
-
 		Assert.Contains("Events:UI Flows:Main:Flows:UI_MainScreen 1", printed);
+		Assert.False(screen.forcedUpdateScreen.activeSelf);
 		Assert.NotNull(GameObject.Find("MysteryBoxUI(Clone)"));
 		Assert.Equal("3900", screen.coinCount.text);
 		Assert.Same(screen.helmetIconList[1], screen.helmetIcon.GetComponent<Image>().sprite);
@@ -62,11 +61,12 @@ public class ScreenTests : GameTest
 		Assert.Equal("7", screen.helmetCount.text);
 		Assert.True(screen.TutorialPanel.activeSelf);
 
+		Core.ForceUpdate.Instance.SetForceUpdate(true, false, 1.5f, 361);
 		Restart();
-		screen = BuildScreen<MainScreen>();
-		screen.gameObject.SetActive(true);
+		screen = SceneScreen<MainScreen>();
 		Frames();
 		Assert.False(screen.TutorialPanel.activeSelf);
+		Assert.True(screen.forcedUpdateScreen.activeSelf);
 	}
 
 	[Fact]
@@ -76,7 +76,7 @@ public class ScreenTests : GameTest
 		Engine.Quit();
 		PlayerPrefs.SetInt("MissionManager.CurrentMissionID", 4);
 		Boot();
-		MainScreen screen = BuildScreen<MainScreen>();
+		MainScreen screen = SceneScreen<MainScreen>();
 		screen.gameObject.SetActive(true);
 		screen.notEnoughResources.SetActive(false);
 		var buyHelmet = MissionManager.Instance.CurrentMission.tasks.Single(t => t.Type == "BuyHelmet");
@@ -97,8 +97,8 @@ public class ScreenTests : GameTest
 	public void ButtonsSendTheirAnalyticsEvents()
 	{
 		Boot();
-		MainScreen main = BuildScreen<MainScreen>();
-		ScoreBoardScreen score = BuildScreen<ScoreBoardScreen>();
+		MainScreen main = SceneScreen<MainScreen>();
+		ScoreBoardScreen score = SceneScreen<ScoreBoardScreen>();
 		main.gameObject.SetActive(true);
 		score.gameObject.SetActive(true);
 
@@ -121,8 +121,8 @@ public class ScreenTests : GameTest
 	public void PanelsCloseAndAlertRefusesAnUnassignedField()
 	{
 		Boot();
-		AlertScreen alert = BuildScreen<AlertScreen>();
-		MainScreenHighScore highScore = BuildScreen<MainScreenHighScore>();
+		AlertScreen alert = SceneScreen<AlertScreen>();
+		MainScreenHighScore highScore = SceneScreen<MainScreenHighScore>();
 		alert.gameObject.SetActive(true);
 		highScore.gameObject.SetActive(true);
 		alert.OnCloseClicked();
@@ -130,7 +130,8 @@ public class ScreenTests : GameTest
 		Assert.False(alert.alertScreen.activeSelf);
 		Assert.False(highScore.gameObject.activeSelf);
 
-		alert = BuildScreen<AlertScreen>();
+		Restart();
+		alert = SceneScreen<AlertScreen>();
 		alert.closeButton = null;
 		Assert.Equal("AlertScreen:alertScreenCloseButton", Assert.Throws<NullReferenceException>(() => alert.gameObject.SetActive(true)).Message);
 	}
@@ -139,16 +140,16 @@ public class ScreenTests : GameTest
 	public void MissionScreenScalesDownOnShorterScreens()
 	{
 		Boot();
-		MissionScreenResize tall = BuildScreen<MissionScreenResize>();
-		tall.gameObject.SetActive(true);
-		Assert.Equal(new Vector2(-4, -574), ((RectTransform)tall.Task.transform).anchoredPosition);
+		MissionScreenResize screen = SceneScreen<MissionScreenResize>();
+		screen.gameObject.SetActive(true);
+		Assert.Equal(new Vector2(-4, -574), ((RectTransform)screen.Task.transform).anchoredPosition);
 
-		MissionScreenResize shorter = BuildScreen<MissionScreenResize>();
+		screen.gameObject.SetActive(false);
 		UnityEngine.Screen.SetResolution(768, 1024, true);
-		try { shorter.gameObject.SetActive(true); }
+		try { screen.gameObject.SetActive(true); }
 		finally { UnityEngine.Screen.SetResolution(1080, 1920, true); }
-		Assert.Equal(new Vector3(0.8f, 0.8f, 0.8f), shorter.MissionHeader.transform.localScale);
-		Assert.Equal(new Vector2(-4, -497), ((RectTransform)shorter.Task.transform).anchoredPosition);
+		Assert.Equal(new Vector3(0.8f, 0.8f, 0.8f), screen.MissionHeader.transform.localScale);
+		Assert.Equal(new Vector2(-4, -497), ((RectTransform)screen.Task.transform).anchoredPosition);
 	}
 
 	[Fact]
@@ -227,7 +228,8 @@ public class ScreenTests : GameTest
 	{
 		Boot();
 		FBInit honors = Honors();
-		InGameFriendImage friend = BuildScreen<InGameFriendImage>();
+		InGameFriendImage friend = Put<InGameFriendImage>("FriendImage");
+		Program.Fill(friend);
 		friend.gameObject.SetActive(true);
 		Image image = friend.image.GetComponent<Image>();
 		Assert.Same(honors.loggedOutCharacters[2], image.sprite);

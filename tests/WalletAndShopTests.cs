@@ -185,7 +185,7 @@ public class WalletAndShopTests : GameTest
 	public void RiderScreenShowsAndSelectsOrBuys()
 	{
 		Boot();
-		CharacterScreen screen = BuildScreen<CharacterScreen>();
+		CharacterScreen screen = SceneScreen<CharacterScreen>();
 		screen.gameObject.SetActive(true);
 		Assert.True(screen.characterSelectionCircle[0].activeInHierarchy && !screen.characterSelectOrCostButton.activeInHierarchy);
 
@@ -208,7 +208,7 @@ public class WalletAndShopTests : GameTest
 	public void RiderSwipesAboveTheBottomFifthMoveTheFocusOneAndWrap()
 	{
 		Boot();
-		CharacterScreen riders = BuildScreen<CharacterScreen>();
+		CharacterScreen riders = SceneScreen<CharacterScreen>();
 		riders.gameObject.SetActive(true);
 		Swipe(500, 1000, 600);
 		Assert.Equal("Bat-Man", riders.characterName.text);
@@ -222,9 +222,9 @@ public class WalletAndShopTests : GameTest
 	public void RiderScreenAdvancesTheUiTutorialAtSteps2And3()
 	{
 		Boot();
-		CharacterScreen screen = BuildScreen<CharacterScreen>();
+		CharacterScreen screen = SceneScreen<CharacterScreen>();
 		screen.gameObject.SetActive(true);
-		Button sardar = Part(screen.characterPanel, "Sardar").AddComponent<Button>(), teenBoy = Part(screen.characterPanel, "TeenBoy").AddComponent<Button>();
+		Button sardar = screen.characterPanel.transform.Find("Sardar").GetComponent<Button>(), teenBoy = screen.characterPanel.transform.Find("TeenBoy").GetComponent<Button>();
 		Animator animator = screen.transform.parent.parent.GetComponent<Animator>();
 		GameStateManager.Instance.InUiTutorial = true;
 		PlayerPrefs.SetInt("ProfileScreenState", 2);
@@ -241,7 +241,7 @@ public class WalletAndShopTests : GameTest
 	{
 		Boot();
 		Task[] tasks = OnMission(4); // Buy 2 Helmets
-		HelmetScreen screen = BuildScreen<HelmetScreen>();
+		HelmetScreen screen = SceneScreen<HelmetScreen>();
 		screen.gameObject.SetActive(true);
 		Engine.Frame(1 / 30f);
 		Assert.Equal(new[] { "Route 66", "5", "300" }, new[] { screen.helmetName.text, screen.helmetCount.text, screen.helmetAddCost.text });
@@ -270,7 +270,7 @@ public class WalletAndShopTests : GameTest
 	{
 		Boot();
 		Wallet.Instance.HeartCount -= 1;
-		FTUEProfileScreen screen = BuildScreen<FTUEProfileScreen>();
+		FTUEProfileScreen screen = SceneScreen<FTUEProfileScreen>();
 		screen.gameObject.SetActive(true);
 		Assert.Equal(new[] { "3300", "9", "300" }, new[] { screen.coinCount.text, screen.heartCount.text, screen.helmetCost.text });
 	}

@@ -42,6 +42,10 @@ public class MainScreen : MonoBehaviour
         {
             throw new System.NullReferenceException("forcedUpdateScreen");
         }
+        if (ForceUpdate.Instance.ShouldUpdateBeForced())
+        {
+            forcedUpdateScreen.SetActive(true);
+        }
 
         GameAnalytics.NewDesignEvent("Events:UI Flows:Main:Flows:UI_MainScreen", 1f);
         // A stored flag of 1 shows the second tutorial panel once, then the flag is cleared.
