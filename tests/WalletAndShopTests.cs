@@ -179,6 +179,9 @@ public class WalletAndShopTests : GameTest
 
 		Assert.False(PlayerPrefs.HasKey(oldSelected) || PlayerPrefs.HasKey(oldUnlocked));
 		Assert.Equal((2, 1), (PlayerPrefs.GetInt(kind + "Manager.Selected" + kind), PlayerPrefs.GetInt(kind + "Manager.Is" + kind + "Unlocked.2")));
+		Assert.True(CharacterManager.Instance.SelectedCharacter.IsUnlocked && VehicleManager.Instance.SelectedVehicle.IsUnlocked && HelmetManager.Instance.SelectedHelmet.IsUnlocked);
+		BuildScreen<CharacterScreen>().gameObject.SetActive(true);
+		BuildScreen<HelmetScreen>().gameObject.SetActive(true);
 	}
 
 	[Fact]

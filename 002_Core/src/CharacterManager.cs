@@ -62,6 +62,9 @@ public class CharacterManager : Core.Singleton<CharacterManager>
             UpgradePreviousSettings();
 
             PlayerPrefs.SetInt("CharacterManager.Installed", 1);
+            // Builds the riders again so that they read the unlock flags moved above.
+            Awake();
+            return;
         }
 
         // If the stored ID is outside 0..4, the indexer throws ArgumentOutOfRangeException during

@@ -73,6 +73,9 @@ public class HelmetManager: Core.Singleton<HelmetManager> {
             UpgradePreviousSettings();
 
             PlayerPrefs.SetInt("HelmetManager.Installed", 1);
+            // Build the helmets again so they read the moved unlock flags
+            Awake();
+            return;
         }
 
         // A stored ID outside 0..2 makes the indexer throw.

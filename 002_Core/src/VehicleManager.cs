@@ -65,6 +65,9 @@ public class VehicleManager : Core.Singleton<VehicleManager>
 			UpgradePreviousSettings ();
 			
 			PlayerPrefs.SetInt ("VehicleManager.Installed", 1);
+			// Build the vehicles again so they read the moved unlock flags
+			Awake ();
+			return;
 		}
 		
 		// Load previously selected vehicle
