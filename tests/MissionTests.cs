@@ -70,11 +70,14 @@ public class MissionTests : GameTest
 		Assert.True(Wallet.Instance.CoinCount + Wallet.Instance.HeartCount > wealth);
 
 		Missions.TrackSlide(3);
-		Missions.TrackMoveRight(3);
 		Missions.TrackCollectCoins(50);
+		Missions.TrackMoveRight(3);
 		Missions.GrantAccumulatedRewards();
 		Assert.Equal(2, Missions.CurrentMission.id);
 		Assert.Equal(3, Missions.CoinMultiplier);
+		GameStateManager.Instance.GameStart();
+		Restart();
+		Assert.Equal(new long[] { 0, 0, 0 }, Missions.CurrentMission.tasks.Select(t => t.Achieved));
 	}
 
 	[Fact]
@@ -91,6 +94,11 @@ public class MissionTests : GameTest
 		GameStateManager.Instance.GameEnd();
 
 		Assert.Equal(new long[] { 1, 0, 0 }, tasks.Select(t => t.Achieved));
+		GameStateManager.Instance.GameStart();
+		Missions.TrackScore(3500);
+		GameStateManager.Instance.GameEnd();
+		Restart();
+		Assert.True(Missions.CurrentMission.tasks[2].IsComplete);
 	}
 
 	[Fact]
@@ -133,6 +141,12 @@ public class MissionTests : GameTest
 			{
 				mission.tasks[1].Skip();
 				Assert.True(mission.tasks[0].IsComplete);
+			}
+			if (mission.id == 17 && !mission.tasks[0].IsComplete)
+			{
+				Missions.TrackUpgradeFlyOverToLevel(1);
+				Missions.TrackUpgradeFlyOverToLevel(2);
+				Assert.Equal(2, mission.tasks[2].Achieved);
 			}
 			mission.tasks.First(t => !t.IsComplete).Skip();
 		}

@@ -24,8 +24,7 @@ public class MissionManager : Core.Missions.MissionManagerBase {
 
 		}
 
-		// ValidateParseData accepts only these names. They are filled on every launch, since a
-		// config can arrive on any launch, not only the first.
+		// ValidateParseData accepts only these names.
 		taskTypes.Clear();
 		taskTypes.Add("Jump");
 		taskTypes.Add("Slide");
@@ -223,7 +222,7 @@ public class MissionManager : Core.Missions.MissionManagerBase {
 		missionsRaw.Add("14","Use 3 Helmets in one run,EnableHelmet,3,Increment,TRUE,1600,Collect 10 Magnets,CollectMagnets,10,Increment,FALSE,1600,Get a score of 25000 in one run,Score,25000,Overwrite,TRUE,1600,CoinMultiplier:MysteryBox");
 		missionsRaw.Add("15","Use 3 Hearts,UseHearts,3,Increment,FALSE,1700,Buy 15 Helmets,BuyHelmet,15,Increment,FALSE,1700,Upgrade Magnet to level 3,UpgradeMagnetToLevel,3,Overwrite,FALSE,4700,CoinMultiplier:MysteryBox");
 		missionsRaw.Add("16","Slide and destroy 30 obstacles,SlideAndDestroyObstacles,30,Increment,FALSE,1800,Take flyover 5 times,TakeFlyOvers,5,Increment,FALSE,1800,Collect 4000 Coins,CollectCoins,4000,Increment,FALSE,1800,CoinMultiplier:MysteryBox");
-		missionsRaw.Add("17","Use 2 Hearts,UseHearts,2,Increment,FALSE,1900,Slide under cop 30 times,SlideUnderCop,30,Increment,FALSE,1900,Upgrade flyover to level 3,UpgradeFlyOverToLevel,3,Increment,FALSE,4700,CoinMultiplier:MysteryBox");
+		missionsRaw.Add("17","Use 2 Hearts,UseHearts,2,Increment,FALSE,1900,Slide under cop 30 times,SlideUnderCop,30,Increment,FALSE,1900,Upgrade flyover to level 3,UpgradeFlyOverToLevel,3,Overwrite,FALSE,4700,CoinMultiplier:MysteryBox");
 		missionsRaw.Add("18","Dodge 150 barriers,DodgeBarriers,150,Increment,FALSE,2000,Use Skip Task Once,SkipTask,1,Increment,FALSE,2000,Get a Score of 30000 in one run,Score,30000,Overwrite,TRUE,2000,CoinMultiplier:MysteryBox");
 		missionsRaw.Add("19","Use 5 Hearts,UseHearts,5,Increment,FALSE,2100,Collect 15 Magnets,CollectMagnets,15,Increment,FALSE,2100,Upgrade Helmets to level 3,UpgradeHelmetsToLevel,3,Overwrite,FALSE,4700,CoinMultiplier:MysteryBox");
 		missionsRaw.Add("20","Slide under cop 30 times in one run,SlideUnderCop,30,Increment,TRUE,2200,Acquire 20 Helmets,AcquireHelmets,20,Increment,FALSE,2200,Have 3 unlocked vehicles,UnlockedVehicles,3,Overwrite,FALSE,13000,CoinMultiplier:MysteryBox");

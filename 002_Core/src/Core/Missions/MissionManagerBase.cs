@@ -139,8 +139,11 @@ namespace Core.Missions {
 
 		protected void UpdateMission (string taskType, long value)
 		{
+			int missionID = currentMissionID;
 			if (missions.Count > currentMissionID)
 				missions [currentMissionID].Update (taskType, value);
+			if (missionID != currentMissionID)
+				WriteToPlayerPrefs ();
 		}
 
 		/// <summary>

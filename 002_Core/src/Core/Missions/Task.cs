@@ -135,7 +135,7 @@ namespace Core.Missions {
 
         public void ResetTracker ()
         {
-            if (inOneRun == true)
+            if (inOneRun == true && isComplete == false)
             {
                 achieved = 0;
             }
