@@ -226,7 +226,6 @@ public class RunTests : GameTest
 		Boot();
 		LevelManager.Instance.UpdateLevelDetails(RemoteConfig("{ \"Levels\": { \"Level1\": \"MAG:0/HRT:1/MST:0\", \"Level2\": \"MAG:0/HRT:0/MST:1\" } }"));
 		LevelManager.Instance.OnScoreBoardDisplay();
-		LevelManager.Instance.HeartCount = 1;
 		PowerUpManager powerUps = PowerUpManager.Instance;
 		Func<GameObject> place = () => { GameObject placed; do placed = powerUps.GetPowerUp(); while (placed == null); return placed; };
 
@@ -265,10 +264,13 @@ public class RunTests : GameTest
 		Assert.Equal(100 * 3.5 * 40 + 2 * (5 * 4 * 40 + 200), levels.Time, 2);
 
 		levels.CoinFactor = 7;
+		levels.MysteryBoxCount = 3;
 		GameStateManager.Instance.GameStart();
 		levels.CoinFactor = 9;
 		Assert.Equal(9, levels.CoinFactor);
 		Assert.Equal(7, PlayerPrefs.GetInt("CoinFactor"));
+		Restart();
+		Assert.Equal(3, LevelManager.Instance.MysteryBoxCount);
 	}
 
 	[Fact]

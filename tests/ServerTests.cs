@@ -87,6 +87,8 @@ public class ServerTests : GameTest, IDisposable
 		Assert.Equal(new[] { 2.5f, 3f }, LevelManager.Instance.Speed);
 		Assert.Equal(0, PlayerPrefs.GetInt("AdManager.ShowUnityAds"));
 		Assert.Equal(1, PlayerPrefs.GetInt("AdManager.ShowVungleAds"));
+		Assert.Equal(5, PlayerPrefs.GetInt("AdPolicyManager.AdsPerDay"));
+		Assert.Equal(2, PlayerPrefs.GetInt(MissionManager.PlayerPrefsStrings.RAW_MISSION_COUNT));
 		Assert.Equal("1,2,3", PlayerPrefs.GetString("Combo1"));
 
 		LevelManager.Instance.CoinFactor = 5;
@@ -225,9 +227,10 @@ public class ServerTests : GameTest, IDisposable
 			leaderboard.gameObject.SetActive(true);
 			WaitFor(() => Flag(leaderboard, "isDataFetched"));
 		}
-		Environment.SetEnvironmentVariable("PARSE_DATA", null);
+		leaderboard.SetFetchFrequencyInMinutes(60);
 		Restart();
 		new GameObject("CityLeaderboard").AddComponent<CityLeaderboard>();
+		Thread.Sleep(100);
 		Engine.Frame(1 / 30f);
 		Engine.Quit();
 

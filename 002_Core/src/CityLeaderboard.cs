@@ -37,7 +37,7 @@ public class CityLeaderboard : MonoBehaviour
 
 	private List<ulong> highScores = new List<ulong>();
 
-	private void Start()
+	private void Awake()
 	{
 		// The time is stored as a string of minutes since the Unix epoch, because PlayerPrefs has
 		// no double type. The default "0.0" makes the first run fetch.
@@ -59,7 +59,7 @@ public class CityLeaderboard : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		// The count is written with the entries so that Start reads back exactly as many entries
+		// The count is written with the entries so that Awake reads back exactly as many entries
 		// as were saved.
 		PlayerPrefs.SetInt(CityLeaderboard.PlayerPrefsStrings.TOP_PLAYER_COUNT, this.playerNames.Count);
 		for (int i = 0; i < this.playerNames.Count; i++)

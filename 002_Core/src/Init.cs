@@ -26,6 +26,7 @@ public class Init : Core.Init
         LocalNotificationManager localNotificationManager = LocalNotificationManager.Instance;
         MissionManager missionManager = MissionManager.Instance;
         AdManager adManager = AdManager.Instance;
+        AdPolicyManager adPolicyManager = AdPolicyManager.Instance;
 
         CharacterManager characterManager = CharacterManager.Instance;
         VehicleManager vehicleManager = VehicleManager.Instance;

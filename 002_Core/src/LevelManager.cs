@@ -392,8 +392,8 @@ public class LevelManager : Singleton<LevelManager>
     }
 
     /// <summary>
-    /// Missing keys read as 0. Every per-level list is rebuilt with exactly LEVEL_COUNT entries, so
-    /// indexing past that count throws.
+    /// Missing keys read as 0, the heart and mystery box counts as 1. Every per-level list is
+    /// rebuilt with exactly LEVEL_COUNT entries, so indexing past that count throws.
     /// </summary>
     private void LoadFromPlayerPrefs()
     {
@@ -403,7 +403,8 @@ public class LevelManager : Singleton<LevelManager>
         coinSpacing = PlayerPrefs.GetInt(PlayerPrefsStrings.COIN_SPACING);
 
         levels = PlayerPrefs.GetInt(PlayerPrefsStrings.LEVEL_COUNT);
-        heartCount = PlayerPrefs.GetInt("HeartCount");
+        heartCount = PlayerPrefs.GetInt("HeartCount", 1);
+        mysteryBoxCount = PlayerPrefs.GetInt(PlayerPrefsStrings.MYSTERYBOX_COUNT, 1);
 
         speed.Clear();
         distance.Clear();

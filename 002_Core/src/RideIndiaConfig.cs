@@ -173,6 +173,8 @@ public class RideIndiaConfig : Singleton<RideIndiaConfig>
         if (isValid) isValid = checkValidity("userInfoLogFrequencyInDays", "int");
 
         if (isValid) isValid = Singleton<AdManager>.Instance.ValidateParseData(gameConfig);
+        if (isValid) isValid = Singleton<AdPolicyManager>.Instance.ValidateParseData(gameConfig);
+        if (isValid) isValid = MissionManager.Instance.ValidateParseData(gameConfig);
 
         if (isValid)
         {
@@ -216,6 +218,8 @@ public class RideIndiaConfig : Singleton<RideIndiaConfig>
 
         Singleton<LevelManager>.Instance.UpdateLevelDetails(gameConfig);
         Singleton<AdManager>.Instance.UpdateAdConfiguration(gameConfig);
+        Singleton<AdPolicyManager>.Instance.UpdateAdPolicy(gameConfig);
+        MissionManager.Instance.UpdateMissions(gameConfig);
 
         // Each entry in the Combinations map is stored under its own key as a PlayerPrefs string
         // holding that key's value.
