@@ -152,12 +152,12 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
-	public void FrameRateStopsAfterTenRunsUntilANewerBuild()
+	public void FrameRateStopsAfterElevenRunsUntilANewerBuild()
 	{
 		Boot();
-		for (int i = 0; i < 11; i++)
+		for (int i = 0; i < 12; i++)
 			Run(0.25f);
-		Assert.Equal(10, PlayerPrefs.GetInt(FpsKeys.NUMBER_OF_FPS_RUNS));
+		Assert.Equal(11, PlayerPrefs.GetInt(FpsKeys.NUMBER_OF_FPS_RUNS));
 		Assert.False(FrameRate.Instance.enabled);
 
 		int build = BuildInfo.Instance.GetBuildNumber();

@@ -73,7 +73,7 @@ namespace Core {
 		
 		private void Update() 
 		{
-			if (numberOfFPSRuns >= 10) 
+			if (numberOfFPSRuns > 10) 
 			{
 				GetComponent<FrameRate>().enabled = false;
 				return;
@@ -148,7 +148,7 @@ namespace Core {
 				return;
 			}
 		
-			if (numberOfFPSRuns >= 10) 
+			if (numberOfFPSRuns > 10) 
 			{
 				return;
 			}
