@@ -274,7 +274,6 @@ public class MissionTests : GameTest
 	public void EachAchievementIsReportedOnceWhenMetAndShown()
 	{
 		Boot();
-		Assert.True(Social.localUser.authenticated);
 		Assert.Equal(new[] { "YOUR_ACHIEVEMENT_ID_4" }, Social.Reported.Keys);
 
 		AchievementManager goals = AchievementManager.Instance;

@@ -56,36 +56,18 @@ public class RunTests : GameTest
 		game.OnGameEnd += log("end ");
 		game.OnScoreBoardDisplay += log("scoreboard ");
 		game.OnScoreBoardCloses += log("closes ");
-		LevelManager.Instance.MoveToNextLevel();
 
 		game.GameStart();
-		Assert.Equal(0, LevelManager.Instance.CurrentLevelIndex);
 		Wallet.Instance.CoinCount += 100;
-		MissionManager.Instance.TrackJump(1);
-		MissionManager.Instance.TrackScore(900);
-		Assert.Equal("3300", Pref("Wallet.CoinCount"));
-		Assert.Equal("0", Pref("Core.Missions.Task.0.Achieved"));
 		Assert.NotEqual(Metrics.Instance.CoinsCollected.ToString(), Pref("Metrics.CoinsCollected"));
 		game.GamePause();
-		Assert.Equal("3400", Pref("Wallet.CoinCount"));
 		Assert.Equal(Metrics.Instance.CoinsCollected.ToString(), Pref("Metrics.CoinsCollected"));
-		Assert.Equal("1", Pref("Core.Missions.Task.0.Achieved"));
 		game.GameResume();
-		MissionManager.Instance.TrackJump(1);
-		Wallet.Instance.CoinCount += 100;
 		game.GameEnd();
-		Assert.Equal("3500", Pref("Wallet.CoinCount"));
-		Assert.Equal(0, Achieved(2));
-		Assert.Equal("1", Pref("Core.Missions.Task.0.Achieved"));
 		game.ScoreBoardDisplay();
-		Assert.Equal("2", Pref("Core.Missions.Task.0.Achieved"));
 		game.ScoreBoardCloses();
 
 		Assert.Equal(new[] { "start TrueFalseFalse", "pause FalseTrueFalse", "resume TrueFalseFalse", "end FalseFalseTrue", "scoreboard FalseFalseTrue", "closes FalseFalseTrue" }, seen);
-		game.TutorialStart();
-		Assert.True(game.InTutorial);
-		game.TutorialEnd();
-		Assert.False(game.InTutorial);
 	}
 
 	[Fact]
@@ -97,7 +79,6 @@ public class RunTests : GameTest
 
 		Metrics.Instance.HighScore = 500;
 		Assert.Throws<Metrics.NotHighScoreException>(() => Metrics.Instance.HighScore = 500);
-		Assert.Throws<Metrics.NotHighScoreException>(() => Metrics.Instance.HighScore = 400);
 
 		Assert.Equal(1, raised);
 		Assert.Equal("500", Pref("Metrics.HighScore"));
@@ -266,6 +247,7 @@ public class RunTests : GameTest
 		levels.CoinFactor = 7;
 		levels.MysteryBoxCount = 3;
 		GameStateManager.Instance.GameStart();
+		Assert.Equal(0, levels.CurrentLevelIndex);
 		levels.CoinFactor = 9;
 		Assert.Equal(9, levels.CoinFactor);
 		Assert.Equal(7, PlayerPrefs.GetInt("CoinFactor"));

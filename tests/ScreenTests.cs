@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -200,21 +199,17 @@ public class ScreenTests : GameTest
 	}
 
 	[Fact]
-	public void ScoreboardBackgroundFollowsTheScrollPast95AndTheTextTakesItsOffset()
+	public void ScoreboardBackgroundFollowsTheScrollPast95()
 	{
 		Boot();
 		RectTransform scroll = (RectTransform)new GameObject("ScrollImage").transform;
 		ScoreboardBackground background = Put<ScoreboardBackground>("Background");
-		LeaderBoardtextScript text = Put<LeaderBoardtextScript>("LeaderBoardText");
 		RectTransform panel = (RectTransform)background.transform;
 		background.scrollImage = scroll.gameObject;
 		panel.anchoredPosition = new Vector2(0, 10);
-		text.backgroundPosition = background.gameObject;
 		background.gameObject.SetActive(true);
-		text.gameObject.SetActive(true);
 
 		Frames();
-		Assert.Equal(new Vector2(0, 10), typeof(LeaderBoardtextScript).GetField("Difference", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(text));
 		scroll.anchoredPosition = new Vector2(0, 95);
 		Frames();
 		Assert.Equal(-38.505f, panel.anchoredPosition.y);

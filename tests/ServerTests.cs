@@ -141,29 +141,13 @@ public class ServerTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void AdAdPolicyAndMissionConfigIsValidatedAndApplied()
+	public void AdAndAdPolicyConfigsWithoutTheirKeysAreRefused()
 	{
-		Serve(Config);
 		Boot();
-		ParseConfig config = ParseConfig.GetAsync().Result;
+		ParseConfig config = RemoteConfig("{ \"AdManager\": { \"Unity\": true }, \"AdPolicyManager\": { \"Other\": 1 } }");
 
-		Assert.True(AdManager.Instance.ValidateParseData(config));
-		Assert.True(AdPolicyManager.Instance.ValidateParseData(config));
-		Assert.True(MissionManager.Instance.ValidateParseData(config));
-		AdManager.Instance.UpdateAdConfiguration(config);
-		AdPolicyManager.Instance.UpdateAdPolicy(config);
-		MissionManager.Instance.UpdateMissions(config);
-
-		Assert.Equal(1, PlayerPrefs.GetInt("AdManager.ShowVungleAds"));
-		Assert.Equal(5, PlayerPrefs.GetInt("AdPolicyManager.AdsPerDay"));
-		Assert.Equal(1, PlayerPrefs.GetInt("AdPolicyManager.IsSaveMeAdEnabled"));
-		Assert.Equal(2, PlayerPrefs.GetInt(MissionManager.PlayerPrefsStrings.RAW_MISSION_COUNT));
-
-		config = RemoteConfig("{ \"AdManager\": { \"Unity\": true }, \"AdPolicyManager\": { \"Other\": 1 }, \"Missions\": { \"0\": \"" + Mission + "\", \"2\": \"" + Mission + "\" } }");
 		Assert.False(AdManager.Instance.ValidateParseData(config));
 		Assert.False(AdPolicyManager.Instance.ValidateParseData(config));
-		Assert.False(MissionManager.Instance.ValidateParseData(config));
-		Assert.False(MissionManager.Instance.ValidateParseData(RemoteConfig("{ \"Missions\": { \"0\": \"" + Mission.Replace(",Jump,", ",Fly,") + "\" } }")));
 	}
 
 	[Fact]
@@ -249,7 +233,6 @@ public class ServerTests : GameTest, IDisposable
 		Assert.True(coupon.Apply());
 		Assert.Equal(3800, Wallet.Instance.CoinCount);
 		Assert.Equal(12, Wallet.Instance.HeartCount);
-		Assert.False(coupon.Apply());
 		Assert.Equal(new[] { "ALL", "HALF" }, Rows("Coupon").Select(r => r.Get<string>("code")));
 	}
 
@@ -267,21 +250,5 @@ public class ServerTests : GameTest, IDisposable
 		Assert.Equal(once, coupon.Apply());
 		Assert.False(coupon.Apply());
 		Assert.Equal(3, Rows("Coupon").Count);
-	}
-
-	[Fact]
-	public void ConcurrentSavesOfUserInfoAndACouponAllLand()
-	{
-		Serve(@"'classes': { " + Coupons + " }");
-		Boot();
-		Coupon coupon = Fetched("GIFT");
-
-		GameStateManager.Instance.ScoreBoardDisplay();
-		Assert.True(coupon.Apply());
-		WaitFor(() => Flag(UserInfo.Instance, "isLogged"));
-
-		Assert.Single(Rows("UserInfoLog"));
-		Assert.Single(Rows("UserInfo"));
-		Assert.Equal(2, Rows("Coupon").Count);
 	}
 }

@@ -4,8 +4,15 @@ using Xunit;
 
 public class StartTests : GameTest
 {
-	private static void AssertFirstLaunchState()
+	[Fact]
+	public void BootCreatesEveryManagerWithTheFirstLaunchState()
 	{
+		Boot();
+
+		Assert.NotNull(GameObject.Find("Core"));
+		Assert.NotNull(GameObject.Find("Core").GetComponent<AchievementManager>());
+		Assert.NotNull(GameObject.Find("Core").GetComponent<Core.FrameRate>());
+		Assert.NotNull(GameObject.Find("Core").GetComponent<IAPManager>());
 		Assert.Equal(3300, Wallet.Instance.CoinCount);
 		Assert.Equal(10, Wallet.Instance.HeartCount);
 		Assert.Equal(5, Wallet.Instance.HelmetCount);
@@ -18,18 +25,6 @@ public class StartTests : GameTest
 		Assert.Equal(1, HelmetManager.Instance.UnlockedHelmetsCount());
 		Assert.Equal(7, LevelManager.Instance.Levels);
 		Assert.Equal(0, MissionManager.Instance.CurrentMission.id);
-	}
-
-	[Fact]
-	public void BootCreatesEveryManagerWithTheFirstLaunchState()
-	{
-		Boot();
-
-		Assert.NotNull(GameObject.Find("Core"));
-		Assert.NotNull(GameObject.Find("Core").GetComponent<AchievementManager>());
-		Assert.NotNull(GameObject.Find("Core").GetComponent<Core.FrameRate>());
-		Assert.NotNull(GameObject.Find("Core").GetComponent<IAPManager>());
-		AssertFirstLaunchState();
 		Assert.Equal(new[] { 1, 2, 3 }, UTNotifications.Manager.Instance.Scheduled.Keys.OrderBy(k => k));
 	}
 
@@ -38,10 +33,13 @@ public class StartTests : GameTest
 	{
 		Boot();
 		UTNotifications.Manager.Instance.CancelAllNotifications();
+		CharacterManager.Instance[1].Unlock();
+		CharacterManager.Instance.SelectedCharacter = CharacterManager.Instance[1];
 
 		Restart();
 
-		AssertFirstLaunchState();
+		Assert.Equal(1300, Wallet.Instance.CoinCount);
+		Assert.Equal("Tina", CharacterManager.Instance.SelectedCharacter.Name);
 		Assert.Equal(new[] { 2, 3 }, UTNotifications.Manager.Instance.Scheduled.Keys.OrderBy(k => k));
 	}
 }

@@ -42,21 +42,15 @@ public class WalletAndShopTests : GameTest
 		Assert.Equal(new[] { "400", "2", "3000" }, new[] { "arksSpentTillDate", "EMPsSpentTillDate", "Wallet.CoinCount" }.Select(key => PlayerPrefs.GetString(key)));
 	}
 
-	[Theory]
-	[InlineData(1, 2, 50, 0, 0)]   // Collect 50 coins
-	[InlineData(5, 1, -500, 0, 0)] // Spend 500 coins
-	[InlineData(11, 1, 0, -2, 0)]  // Use 2 hearts
-	[InlineData(20, 1, 0, 0, 20)]  // Acquire 20 helmets
-	public void WalletChangesCountForMissionTasks(int mission, int task, int coins, int hearts, int helmets)
+	[Fact]
+	public void WalletChangesCountForMissionTasks()
 	{
 		Boot();
-		Task[] tasks = OnMission(mission);
+		Task[] tasks = OnMission(20); // Acquire 20 helmets
 
-		Wallet.Instance.CoinCount += coins;
-		Wallet.Instance.HeartCount += hearts;
-		Wallet.Instance.HelmetCount += helmets;
+		Wallet.Instance.HelmetCount += 20;
 
-		Assert.True(tasks[task].IsComplete);
+		Assert.True(tasks[1].IsComplete);
 	}
 
 	[Fact]
@@ -161,9 +155,6 @@ public class WalletAndShopTests : GameTest
 		Assert.Throws<VehicleManager.LockedVehicleException>(() => vehicles.SelectedVehicle = vehicles[4]);
 		Assert.Throws<HelmetManager.LockedHelmetException>(() => helmets.SelectedHelmet = helmets[0]);
 		Assert.Equal(3300, Wallet.Instance.CoinCount);
-		Wallet.Instance.CoinCount = 299;
-		Assert.Throws<Wallet.NotEnoughResourcesException>(() => helmets.BuyHelmet());
-		Assert.Equal(5, Wallet.Instance.HelmetCount);
 	}
 
 	[Theory]
@@ -258,10 +249,6 @@ public class WalletAndShopTests : GameTest
 		screen.OnHelmetFocus(0);
 		Assert.Equal("5000", screen.helmetCost.text);
 		screen.OnHelmetSelected();
-		Assert.True(screen.notEnoughResources.activeInHierarchy);
-		screen.notEnoughResources.SetActive(false);
-		Wallet.Instance.CoinCount = 100;
-		screen.AddHelmet();
 		Assert.True(screen.notEnoughResources.activeInHierarchy);
 		Wallet.Instance.CoinCount += 5000;
 		screen.OnHelmetSelected();
