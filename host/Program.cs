@@ -3,7 +3,6 @@
 // runs frames and forwards taps typed on stdin, one command a line:
 //   frames N | call NAME METHOD [ARG] | show NAME | hide NAME | texts NAME | quit
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;

@@ -9,8 +9,6 @@ namespace UTNotifications
 	public class ReceivedNotification
 	{
 		public int id;
-		public string title;
-		public string text;
 	}
 
 	public class Manager
@@ -20,7 +18,6 @@ namespace UTNotifications
 		private static Manager instance;
 
 		// The pending notifications live on the device, beyond the game's process.
-		private static Dictionary<int, ReceivedNotification> pending = new Dictionary<int, ReceivedNotification>();
 		private static Dictionary<int, DateTime> triggers = new Dictionary<int, DateTime>();
 
 		public event OnNotificationClickedHandler OnNotificationClicked;
@@ -57,26 +54,20 @@ namespace UTNotifications
 
 		public void ScheduleNotification(DateTime triggerDateTime, string title, string text, int id)
 		{
-			pending[id] = new ReceivedNotification { id = id, title = title, text = text };
 			triggers[id] = triggerDateTime;
 			Console.WriteLine("Notification " + id + " at " + triggerDateTime.ToString("u") + ": " + title + " - " + text);
 		}
 
 		public void CancelAllNotifications()
 		{
-			pending.Clear();
 			triggers.Clear();
 		}
 
 		public void Click(int id)
 		{
-			ReceivedNotification notification;
-			if (!pending.TryGetValue(id, out notification))
-				notification = new ReceivedNotification { id = id };
-			pending.Remove(id);
 			triggers.Remove(id);
 			if (OnNotificationClicked != null)
-				OnNotificationClicked(notification);
+				OnNotificationClicked(new ReceivedNotification { id = id });
 		}
 
 		internal static void ProcessEnded()

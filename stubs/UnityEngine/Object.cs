@@ -122,11 +122,6 @@ namespace UnityEngine
 			get { return ownTransform; }
 		}
 
-		public GameObject gameObject
-		{
-			get { return this; }
-		}
-
 		public bool activeSelf
 		{
 			get { return active; }
@@ -224,12 +219,6 @@ namespace UnityEngine
 		public Transform transform
 		{
 			get { return gameObject.transform; }
-		}
-
-		public string tag
-		{
-			get { return gameObject.tag; }
-			set { gameObject.tag = value; }
 		}
 
 		public T GetComponent<T>() where T : class

@@ -16,7 +16,6 @@ namespace UnityEngine.SocialPlatforms
 	public interface IAchievement
 	{
 		string id { get; set; }
-		double percentCompleted { get; set; }
 	}
 }
 
@@ -49,7 +48,6 @@ namespace UnityEngine
 		private class Achievement : IAchievement
 		{
 			public string id { get; set; }
-			public double percentCompleted { get; set; }
 		}
 
 		private static ILocalUser user = new LocalUser();

@@ -28,11 +28,6 @@ namespace UnityEngine
 		{
 			return new Vector2(v.x, v.y);
 		}
-
-		public static implicit operator Vector3(Vector2 v)
-		{
-			return new Vector3(v.x, v.y, 0);
-		}
 	}
 
 	public struct Vector3
@@ -82,17 +77,8 @@ namespace UnityEngine
 
 	public struct Rect
 	{
-		public float x;
-		public float y;
-		public float width;
-		public float height;
-
 		public Rect(float x, float y, float width, float height)
 		{
-			this.x = x;
-			this.y = y;
-			this.width = width;
-			this.height = height;
 		}
 	}
 
@@ -161,11 +147,6 @@ namespace UnityEngine
 		{
 			return max <= min ? min : generator.Next(min, max);
 		}
-
-		public static float Range(float min, float max)
-		{
-			return min + (float)generator.NextDouble() * (max - min);
-		}
 	}
 
 	public static class Time
@@ -203,9 +184,7 @@ namespace UnityEngine
 
 	public enum NPOTSupport
 	{
-		None,
-		Restricted,
-		Full
+		None
 	}
 
 	// Read from this machine where it can be; there is no graphics device here.
@@ -284,10 +263,7 @@ namespace UnityEngine
 	public enum TouchPhase
 	{
 		Began,
-		Moved,
-		Stationary,
-		Ended,
-		Canceled
+		Ended
 	}
 
 	public struct Touch
