@@ -9,7 +9,6 @@ namespace UnityEngine.SocialPlatforms
 {
 	public interface ILocalUser
 	{
-		bool authenticated { get; }
 		void Authenticate(Action<bool> callback);
 	}
 
@@ -35,11 +34,8 @@ namespace UnityEngine
 	{
 		private class LocalUser : ILocalUser
 		{
-			public bool authenticated { get; private set; }
-
 			public void Authenticate(Action<bool> callback)
 			{
-				authenticated = true;
 				Console.WriteLine("Social: local player signed in");
 				callback(true);
 			}
