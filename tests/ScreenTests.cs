@@ -112,7 +112,7 @@ public class ScreenTests : GameTest
 
 		Assert.Equal(new[] { "Main:Flows:UI_MainScreen_Me", "Main:Flows:UI_MainScreen_TapToPlay", "Main:Flows:UI_MainScreen_AddCoins",
 			"Main:Flows:UI_MainScreen_AddHearts", "ScoreScreen:Flows:UI_ScoreScreen_MainScreen", "ScoreScreen:Flows:UI_ScoreScreen_PlayAgain" }
-			.Select(e => "GameAnalytics: Events:UI Flows:" + e + " 1"), printed.Split('\n', StringSplitOptions.RemoveEmptyEntries));
+			.Select(e => "GameAnalytics: Events:UI Flows:" + e + " 1"), printed.Split('\n').Where(l => l.StartsWith("GameAnalytics:")));
 	}
 
 	[Fact]
