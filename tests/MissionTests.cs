@@ -274,10 +274,11 @@ public class MissionTests : GameTest
 	public void EachAchievementIsReportedOnceWhenMetAndShown()
 	{
 		Boot();
-		Assert.Equal(new[] { "YOUR_ACHIEVEMENT_ID_4" }, Social.Reported.Keys);
+		Assert.Empty(Social.Reported);
 
 		AchievementManager goals = AchievementManager.Instance;
 		goals.achievementScore = 3500;
+		goals.achievementCoin = 1000;
 		goals.achievementJump = 19;
 		Engine.Frame(1 / 30f);
 		Assert.Equal(new[] { "YOUR_ACHIEVEMENT_ID_1", "YOUR_ACHIEVEMENT_ID_4" }, Social.Reported.Keys.OrderBy(k => k));

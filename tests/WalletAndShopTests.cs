@@ -25,7 +25,6 @@ public class WalletAndShopTests : GameTest
 	{
 		Boot();
 		Wallet wallet = Wallet.Instance;
-		long collected = Metrics.Instance.CoinsCollected, achieved = AchievementManager.Instance.achievementCoin;
 		int changes = 0;
 		Wallet.WalletContentChange count = () => changes++;
 		Wallet.OnCoinCountChanged += count;
@@ -38,7 +37,7 @@ public class WalletAndShopTests : GameTest
 
 		Wallet.OnCoinCountChanged -= count;
 		Wallet.OnHeartCountChanged -= count;
-		Assert.Equal(new long[] { 3, collected + 100, achieved + 100, 2, 1 }, new long[] { changes, Metrics.Instance.CoinsCollected, AchievementManager.Instance.achievementCoin, AchievementManager.Instance.achievementHeartsUsed, Metrics.Instance.HelmetsUsed });
+		Assert.Equal(new long[] { 3, 100, 100, 2, 1 }, new long[] { changes, Metrics.Instance.CoinsCollected, AchievementManager.Instance.achievementCoin, AchievementManager.Instance.achievementHeartsUsed, Metrics.Instance.HelmetsUsed });
 		Assert.Equal(new[] { "400", "2", "3000" }, new[] { "arksSpentTillDate", "EMPsSpentTillDate", "Wallet.CoinCount" }.Select(key => PlayerPrefs.GetString(key)));
 	}
 

@@ -253,16 +253,19 @@ public class Wallet : Singleton<Wallet>
 	private void OnGameFirstLaunch()
 	{
 		PlayerPrefs.SetString(PlayerPrefsStrings.COIN_COUNT, INITIAL_COIN_COUNT.ToString());
-		CoinCount = INITIAL_COIN_COUNT;
+		coinCount = INITIAL_COIN_COUNT;
+		CoinCountChanged();
 		
 		PlayerPrefs.SetInt(PlayerPrefsStrings.HEART_COUNT, INITIAL_HEART_COUNT);
-		HeartCount = INITIAL_HEART_COUNT;
+		heartCount = INITIAL_HEART_COUNT;
+		HeartCountChanged();
 		
 		PlayerPrefs.SetInt(PlayerPrefsStrings.HEAD_START_COUNT, INITIAL_HEAD_START_COUNT);
 		HeadStartCount = INITIAL_HEAD_START_COUNT;
 		
 		PlayerPrefs.SetInt(PlayerPrefsStrings.HELMET_COUNT, INITIAL_HELMET_COUNT);
-		HelmetCount = INITIAL_HELMET_COUNT;
+		helmetCount = INITIAL_HELMET_COUNT;
+		HelmetCountChanged();
 		
 		PlayerPrefs.SetInt(PlayerPrefsStrings.COIN_MIRROR, INITIAL_COIN_MIRROR);
 		CoinMirror = INITIAL_COIN_MIRROR;
