@@ -70,6 +70,14 @@ public class MissionTests : GameTest
 	}
 
 	[Fact]
+	public void AManagerAlreadyInTheSceneIsTheOneTheGameUses()
+	{
+		MissionManager placed = new GameObject("Scene").AddComponent<MissionManager>();
+		Boot();
+		Assert.Same(placed, Missions);
+	}
+
+	[Fact]
 	public void OverwriteSetsAndInOneRunTasksStartAgainAtGameEnd()
 	{
 		Boot();

@@ -19,6 +19,7 @@ public class MissionManager : Core.Missions.MissionManagerBase {
 	private static MissionManager instance;
 	private MissionManager(){ }
 	private void Awake() {
+		instance = this;
 		
 		if (null == mysteryBox) {
 
@@ -159,7 +160,10 @@ public class MissionManager : Core.Missions.MissionManagerBase {
 					return false;
 				}
 			}
-			// Fewer than 14 fields makes this indexing throw instead of returning false.
+			// The mission builder reads 19 fields, so a shorter value is refused.
+			if(values.Length < 19) {
+				return false;
+			}
 			if(!IsValidTaskType(values[1])) {
 				return false;
 			}
@@ -229,7 +233,7 @@ public class MissionManager : Core.Missions.MissionManagerBase {
 		missionsRaw.Add("21","Slide and destroy 100 obstacles,SlideAndDestroyObstacles,100,Increment,FALSE,2300,Use 10 Hearts,UseHearts,10,Increment,FALSE,2300,Upgrade Magnet to level 4,UpgradeMagnetToLevel,4,Overwrite,FALSE,13000,CoinMultiplier:MysteryBox");
 		missionsRaw.Add("22","Ride the flyover 5 times in one run,TakeFlyOvers,5,Increment,TRUE,2400,Have 4 unlocked characters,UnlockedCharacters,4,Overwrite,FALSE,9000,Buy 30 Helmets,BuyHelmet,30,Increment,FALSE,2400,CoinMultiplier:MysteryBox");
 		missionsRaw.Add("23","Beat your own High Score!,NewHighScore,1,Increment,FALSE,2500,Slide under cop 50 times,SlideUnderCop,50,Increment,FALSE,2500,Have 4 unlocked vehicles,UnlockedVehicles,4,Overwrite,FALSE,13000,CoinMultiplier:MysteryBox");
-		missionsRaw.Add("24","Use 15 Hearts,UseHearts,15,Increment,FALSE,2600,Collect 20 Magnets,CollectMagnets,5,Increment,FALSE,2600,Have 5 unlocked characters,UnlockedCharacters,5,Overwrite,FALSE,13000,CoinMultiplier:MysteryBox");
+		missionsRaw.Add("24","Use 15 Hearts,UseHearts,15,Increment,FALSE,2600,Collect 20 Magnets,CollectMagnets,20,Increment,FALSE,2600,Have 5 unlocked characters,UnlockedCharacters,5,Overwrite,FALSE,13000,CoinMultiplier:MysteryBox");
 		
 		CreateObjectsFromRaw( missionsRaw );
 		
