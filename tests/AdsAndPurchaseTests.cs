@@ -180,7 +180,7 @@ public class AdsAndPurchaseTests : GameTest
 	}
 
 	[Fact]
-	public void FreeGiftOpensFourHoursAfterThePreviousStartAndCollectingStartsItAgain()
+	public void FreeGiftOpensFourHoursAfterItsStartAcrossStartsAndCollectingStartsItAgain()
 	{
 		Boot();
 		MainScreen main = ShowMainScreen();
@@ -190,6 +190,7 @@ public class AdsAndPurchaseTests : GameTest
 		Engine.Quit();
 		PlayerPrefs.SetString("LocalNotificationManager.GiftStartTime", DateTime.UtcNow.AddHours(-5).Ticks.ToString());
 		Boot();
+		Restart();
 		main = ShowMainScreen();
 		Assert.Equal("COLLECT", main.freeGiftTimer.text);
 		Assert.True(main.freeGift.GetComponent<Button>().interactable);

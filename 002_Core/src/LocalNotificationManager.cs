@@ -68,8 +68,8 @@ public class LocalNotificationManager : Core.Singleton<LocalNotificationManager>
 
         //Load Gift Time
         giftStartTime = new System.DateTime(long.Parse(PlayerPrefs.GetString("LocalNotificationManager.GiftStartTime", System.DateTime.UtcNow.Ticks.ToString())));
-        // Stores the current time as the next launch's gift start.
-        PlayerPrefs.SetString("LocalNotificationManager.GiftStartTime", System.DateTime.UtcNow.Ticks.ToString());
+        // Stores the gift start, the current time on the first launch, for the next launch.
+        PlayerPrefs.SetString("LocalNotificationManager.GiftStartTime", giftStartTime.Ticks.ToString());
         PlayerPrefs.Save();
         giftEndTime = new System.DateTime(giftStartTime.Ticks).AddHours(4);
     }
