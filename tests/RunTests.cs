@@ -223,6 +223,9 @@ public class RunTests : GameTest
 		GameStateManager.Instance.GameEnd();
 		GameStateManager.Instance.GameStart();
 		Assert.Same(powerUps.respawnerPool[0], place());
+		LevelManager.Instance.MoveToNextLevel();
+		powerUps.magnetPool[0].SetActive(false);
+		Assert.Same(powerUps.mysteryBoxPool[0], place());
 	}
 
 	[Fact]

@@ -50,6 +50,7 @@ public class PowerUpManager : Core.Singleton<PowerUpManager>
 	public void OnGameEnd()
 	{
 		heartPlaced		= 0;
+		mysteryBoxPlaced	= 0;
 	}
 	
 	private void Awake()
@@ -518,8 +519,8 @@ public class PowerUpManager : Core.Singleton<PowerUpManager>
 					}
 					else if(entry.Value.Equals("MysteryBox"))
 					{
-						// mysteryBoxPlaced is never reset here, so this cap holds for the lifetime
-						// of the manager.
+						// mysteryBoxPlaced is reset only in OnGameEnd, so this cap spans every
+						// level of one game.
 						if(mysteryBoxPlaced < LevelManager.Instance.MysteryBoxCount)
 						{
 							powerUpsPlaced++;
