@@ -153,8 +153,10 @@ public class ServerTests : GameTest, IDisposable
 	[Fact]
 	public void ScoreBoardDisplayLogsTheUserInfoAndTotalsThenStampsTheDateThenUpdatesTheRow()
 	{
-		Serve(@"'classes': { }");
 		Boot();
+		GameStateManager.Instance.ScoreBoardDisplay();
+		WaitFor(() => !Flag(UserInfo.Instance, "isLogging"));
+		Serve(@"'classes': { }");
 		Wallet.Instance.CoinCount -= 100;
 		Wallet.Instance.CoinCount -= 200;
 		Wallet.Instance.HeartCount -= 2;

@@ -461,6 +461,10 @@ public class UserInfo : Singleton<UserInfo>
 							isLogged = true;
 						});
 					}
+					else
+					{
+						isLogging = false;
+					}
 				});
 		}
 		catch(Exception)
