@@ -236,6 +236,8 @@ public class ServerTests : GameTest, IDisposable
 		Assert.Equal(3800, Wallet.Instance.CoinCount);
 		Assert.Equal(12, Wallet.Instance.HeartCount);
 		Assert.Equal(new[] { "ALL", "HALF" }, Rows("Coupon").Select(r => r.Get<string>("code")));
+		coupon.GetGoodies("NONE");
+		Assert.False(coupon.Apply());
 	}
 
 	[Theory]

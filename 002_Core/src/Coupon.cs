@@ -6,7 +6,7 @@ public class Coupon : MonoBehaviour {
 
 	private long arkCells;
 	private int reSpawners;
-	private bool isFetchCompleted = false;
+	private volatile bool isFetchCompleted = false;
 	private ParseObject couponParseObject;
 	private bool isInvalidAfterSingleUse = true;
 	private bool isOperationFailed = true;
@@ -48,6 +48,7 @@ public class Coupon : MonoBehaviour {
 	{
 		Debug.Log (couponCode);
 		code = couponCode.Trim ();
+		isFetchCompleted = false;
 		ParseQuery<ParseObject> query = ParseObject.GetQuery("Coupon").WhereEqualTo("code",code);
 		query.FirstAsync().ContinueWith((couponTask)=>{
 			if(couponTask.IsFaulted)
