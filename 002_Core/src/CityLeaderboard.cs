@@ -100,6 +100,7 @@ public class CityLeaderboard : MonoBehaviour
 				{
 					this.playerNames.Clear();
 					this.highScores.Clear();
+					this.onlineData = string.Empty;
 					foreach (ParseObject parseObject in userInfoTask.Result)
 					{
 						this.playerNames.Add(parseObject.Get<string>("facebookID"));
