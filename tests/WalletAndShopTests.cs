@@ -252,6 +252,9 @@ public class WalletAndShopTests : GameTest
 		Wallet.Instance.CoinCount += 5000;
 		screen.OnHelmetSelected();
 		Assert.True(screen.helmetSelectionCircle[0].activeInHierarchy);
+		UnityEngine.Object.Destroy(screen.gameObject);
+		Wallet.Instance.HelmetCount += 1;
+		Assert.Equal("7", screen.helmetCount.text);
 	}
 
 	[Fact]

@@ -57,6 +57,9 @@ public class HelmetScreen : MonoBehaviour {
 		Wallet.OnHelmetCountChanged += HandleOnHelmetCountChanged;
 		HandleOnHelmetCountChanged();
 	}
+	private void  OnDestroy (){
+		Wallet.OnHelmetCountChanged -= HandleOnHelmetCountChanged;
+	}
 	private void  HandleOnHelmetCountChanged (){
 		helmetCount.text = Core.Singleton<Wallet>.Instance.HelmetCount.ToString();
 	}
