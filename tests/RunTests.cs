@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Core;
 using UnityEngine;
 using Xunit;
@@ -263,7 +264,16 @@ public class RunTests : GameTest
 	{
 		Boot();
 		LevelManager levels = LevelManager.Instance;
-		levels.UpdateLevelDetails(RemoteConfig("{ \"Levels\": { \"Level1\": \"S:2.5/D:25/C:2:8/SKY:3/POW:4/MAG:0.7/HRT:0.2/MST:0.3/\", \"Level2\": \"S:4/D:50/X:1\" } }"));
+		CultureInfo locale = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			levels.UpdateLevelDetails(RemoteConfig("{ \"Levels\": { \"Level1\": \"S:2.5/D:25/C:2:8/SKY:3/POW:4/MAG:0.7/HRT:0.2/MST:0.3/\", \"Level2\": \"S:4/D:50/X:1\" } }"));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = locale;
+		}
 		Assert.Equal(7, levels.Levels);
 		Assert.Equal(2.5f, PlayerPrefs.GetFloat("Level1Speed"));
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Core;
 using Parse;
@@ -505,7 +506,7 @@ public class LevelManager : Singleton<LevelManager>
             string[] levelString = name.Split('/');
             return levelString;
         }
-        return null;
+        return new string[0];
     }
 
     private string GetString(ParseConfig gameConfig, string mapName, string field)
@@ -538,9 +539,8 @@ public class LevelManager : Singleton<LevelManager>
                 }
                 else if (levelArray[0] == "S")
                 {
-                    // float.Parse uses the device's current culture, so the decimal separator
-                    // depends on the locale.
-                    PlayerPrefs.SetFloat(level + PlayerPrefsStrings.SPEED, float.Parse(levelArray[1]));
+                    // The config writes decimals with a dot whatever the device's locale.
+                    PlayerPrefs.SetFloat(level + PlayerPrefsStrings.SPEED, float.Parse(levelArray[1], CultureInfo.InvariantCulture));
                 }
                 else if (levelArray[0] == "SKY")
                 {
@@ -552,15 +552,15 @@ public class LevelManager : Singleton<LevelManager>
                 }
                 else if (levelArray[0] == "MAG")
                 {
-                    PlayerPrefs.SetFloat(level + PlayerPrefsStrings.MAGNET_PROBABILITY, float.Parse(levelArray[1]));
+                    PlayerPrefs.SetFloat(level + PlayerPrefsStrings.MAGNET_PROBABILITY, float.Parse(levelArray[1], CultureInfo.InvariantCulture));
                 }
                 else if (levelArray[0] == "HRT")
                 {
-                    PlayerPrefs.SetFloat(level + PlayerPrefsStrings.HEART_PROBABILITY, float.Parse(levelArray[1]));
+                    PlayerPrefs.SetFloat(level + PlayerPrefsStrings.HEART_PROBABILITY, float.Parse(levelArray[1], CultureInfo.InvariantCulture));
                 }
                 else if (levelArray[0] == "MST")
                 {
-                    PlayerPrefs.SetFloat(level + PlayerPrefsStrings.MYSTERYBOX_PROBABILITY, float.Parse(levelArray[1]));
+                    PlayerPrefs.SetFloat(level + PlayerPrefsStrings.MYSTERYBOX_PROBABILITY, float.Parse(levelArray[1], CultureInfo.InvariantCulture));
                 }
             }
         }
