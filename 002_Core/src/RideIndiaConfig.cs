@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using Core;
 using Parse;
 using System;
+using System.Globalization;
 
 public class RideIndiaConfig : Singleton<RideIndiaConfig>
 {
@@ -52,6 +53,13 @@ public class RideIndiaConfig : Singleton<RideIndiaConfig>
 
         int configFetchFrequency = PlayerPrefs.GetInt("configCheckFrequencyInDays");
 
+        // Fetched again only once that many days have passed since the last applied config; a
+        // frequency of 0 fetches on every start.
+        if (currentEpochSeconds - configLastFetchedDate < configFetchFrequency * 86400L)
+        {
+            return;
+        }
+
         ParseConfig.GetAsync().ContinueWith(configTask =>
         {
             if (!configTask.IsFaulted)
@@ -93,7 +101,7 @@ public class RideIndiaConfig : Singleton<RideIndiaConfig>
             if (type == "float")
             {
                 float isFloat = 0;
-                isValid = float.TryParse((string)value, out isFloat);
+                isValid = float.TryParse((string)value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out isFloat);
             }
 
             if (type == "string")
@@ -165,8 +173,8 @@ public class RideIndiaConfig : Singleton<RideIndiaConfig>
 
         if (isValid) isValid = checkFieldValidity("ForcedUpdate", "force", "bool");
         if (isValid) isValid = checkFieldValidity("ForcedUpdate", "localNotif", "bool");
-        if (isValid) isValid = checkFieldValidity("ForcedUpdate", "version", "string");
-        if (isValid) isValid = checkFieldValidity("ForcedUpdate", "build", "string");
+        if (isValid) isValid = checkFieldValidity("ForcedUpdate", "version", "float");
+        if (isValid) isValid = checkFieldValidity("ForcedUpdate", "build", "int");
 
         if (isValid) isValid = checkFieldValidity("Levels", "Level1", "string");
         if (isValid) isValid = checkValidity("configCheckFrequencyInDays", "int");
@@ -294,7 +302,7 @@ public class RideIndiaConfig : Singleton<RideIndiaConfig>
     public float getUpgradeVersion()
     {
         // This throws if the version field is missing or does not parse as a float.
-        float upgradeVersion = float.Parse((string)getFieldValue("ForcedUpdate", "version"));
+        float upgradeVersion = float.Parse((string)getFieldValue("ForcedUpdate", "version"), CultureInfo.InvariantCulture);
         return upgradeVersion;
     }
 
