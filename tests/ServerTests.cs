@@ -124,7 +124,7 @@ public class ServerTests : GameTest, IDisposable
 		ForceUpdate.Instance.SetForceUpdate(true, true, 1.5f, 351);
 
 		Assert.True(ForceUpdate.Instance.ShouldUpdateBeForced());
-		Assert.Equal("1.5351", ForceUpdate.Instance.GetVersionString());
+		Assert.Equal("1.5 (351)", ForceUpdate.Instance.GetVersionString());
 		Assert.Contains(Macros.FORCED_UPDATE_LOCAL_NOTIFICATION_ID, UTNotifications.Manager.Instance.Scheduled.Keys);
 
 		string printed = Printed(() => new GameObject("ForcedUpdateScreen").AddComponent<ForcedUpdateScreen>().OnUpgradeTapped());

@@ -24,7 +24,7 @@ namespace Core {
 			var version = PlayerPrefs.GetFloat("ForceUpdate.Version");
 			var build = PlayerPrefs.GetInt("ForceUpdate.Build");
 
-			return new StringBuilder(version.ToString()).Append(build.ToString()).ToString();
+			return new StringBuilder(version.ToString()).Append(" (").Append(build.ToString()).Append(")").ToString();
 		}
 
 		public void SetUpdateNotification() 
