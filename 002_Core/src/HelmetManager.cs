@@ -168,7 +168,7 @@ public class HelmetManager: Core.Singleton<HelmetManager> {
         if (Wallet.Instance.CoinCount >= HelmetCost.Coins && Wallet.Instance.HeartCount >= helmetCost.Hearts)
         {
             Wallet.Instance.CoinCount -= HelmetCost.Coins;
-            Wallet.Instance.HeartCount += helmetCost.Hearts;
+            Wallet.Instance.HeartCount -= helmetCost.Hearts;
             Wallet.Instance.HelmetCount += 1;
             Metrics.Instance.HelmetsBought += 1;
         }
