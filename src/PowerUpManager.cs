@@ -62,9 +62,9 @@ public class PowerUpManager : Core.Singleton<PowerUpManager>
 		Core.Singleton<GameStateManager>.Instance.OnGameEnd		+= OnGameEnd;
 		
 		
-		// Keys are upgrade levels 0..6; durations look like milliseconds, where level 0 gives no
-		// duration. HeadStart and Shoot reuse these two tables below.
-		Dictionary<int, long>	twoXMultiplierDuration	= new Dictionary<int, long>()
+		// Keys are upgrade levels 0..6: the coins that reaching each level costs, and the duration
+		// in seconds at each level. HeadStart and Shoot reuse these two tables below.
+		Dictionary<int, long>	twoXMultiplierUpgradeCost	= new Dictionary<int, long>()
 															{
 																{ 0, 0 },
 																{ 1, 1000 },
@@ -74,7 +74,7 @@ public class PowerUpManager : Core.Singleton<PowerUpManager>
 																{ 5, 40000 },
 																{ 6, 100000 }
 															};
-		Dictionary<int, double>	twoXMultiplierPrice		= new Dictionary<int, double>()
+		Dictionary<int, double>	twoXMultiplierDuration		= new Dictionary<int, double>()
 															{
 																{ 0, 4 },
 																{ 1, 5 },
@@ -85,7 +85,7 @@ public class PowerUpManager : Core.Singleton<PowerUpManager>
 																{ 6, 10 }
 															};
 		// Shield, magnet and sky drive tables stop at level 5, one below the multiplier tables.
-		Dictionary<int, long>	shieldDuration			= new Dictionary<int, long>()
+		Dictionary<int, long>	shieldUpgradeCost			= new Dictionary<int, long>()
 															{
 																{ 0, 0 },
 																{ 1, 1000 },
@@ -94,7 +94,7 @@ public class PowerUpManager : Core.Singleton<PowerUpManager>
 																{ 4, 20000 },
 																{ 5, 40000 }
 															};
-		Dictionary<int, double>	shieldPrice				= new Dictionary<int, double>()
+		Dictionary<int, double>	shieldDuration				= new Dictionary<int, double>()
 															{
 																{ 0, 10 },
 																{ 1, 13 },
@@ -103,7 +103,7 @@ public class PowerUpManager : Core.Singleton<PowerUpManager>
 																{ 4, 22 },
 																{ 5, 25 }
 															};
-		Dictionary<int, long>	magnetDurations		= new Dictionary<int, long>()
+		Dictionary<int, long>	magnetUpgradeCost		= new Dictionary<int, long>()
 														{
 															{ 0, 0 },
 															{ 1, 1000 },
@@ -112,7 +112,7 @@ public class PowerUpManager : Core.Singleton<PowerUpManager>
 															{ 4, 20000 },
 															{ 5, 40000 }
 														};
-		Dictionary<int, double>	magnetPrice			= new Dictionary<int, double>()
+		Dictionary<int, double>	magnetDuration			= new Dictionary<int, double>()
 														{
 															{ 0, 5 },
 															{ 1, 8 },
@@ -121,7 +121,7 @@ public class PowerUpManager : Core.Singleton<PowerUpManager>
 															{ 4, 17 },
 															{ 5, 20 }
 														};
-		Dictionary<int, long>	skyDriveDuration		= new Dictionary<int, long>()
+		Dictionary<int, long>	skyDriveUpgradeCost		= new Dictionary<int, long>()
 															{
 																{ 0, 0 },
 																{ 1, 1000 },
@@ -130,7 +130,7 @@ public class PowerUpManager : Core.Singleton<PowerUpManager>
 																{ 4, 20000 },
 																{ 5, 40000 }
 															};
-		Dictionary<int, double>	skyDrivePrice			= new Dictionary<int, double>()
+		Dictionary<int, double>	skyDriveDuration			= new Dictionary<int, double>()
 															{
 																{ 0, 5 },
 																{ 1, 6 },
@@ -142,37 +142,37 @@ public class PowerUpManager : Core.Singleton<PowerUpManager>
 		
 		PowerUp	powerUp;
 		
-		powerUp	= new PowerUp(magnet, 0, true, magnetDurations, magnetPrice);
+		powerUp	= new PowerUp(magnet, 0, true, magnetUpgradeCost, magnetDuration);
 		powerUp.OnActivate	+= HandleOnMagnetActivate;
 		powerUp.OnElapsed	+= HandleOnMagnetElapsed;
 		powerUp.OnDeactivate += HandleOnMagnetDeactivate;
 		powerUps.Add(powerUp);
 		
-		powerUp	= new PowerUp(skyDrive, 0, true, skyDriveDuration, skyDrivePrice);
+		powerUp	= new PowerUp(skyDrive, 0, true, skyDriveUpgradeCost, skyDriveDuration);
 		powerUp.OnActivate	+= HandleOnSkyDriveActivate;
 		powerUp.OnElapsed	+= HandleOnSkyDriveElapsed;
 		powerUp.OnDeactivate += HandleOnSkyDriveDeactivate;
 		powerUps.Add(powerUp);
 		
-		powerUp	= new PowerUp(shield, 0, true, shieldDuration, shieldPrice);
+		powerUp	= new PowerUp(shield, 0, true, shieldUpgradeCost, shieldDuration);
 		powerUp.OnActivate	+= HandleOnShieldActivate;
 		powerUp.OnElapsed	+= HandleOnShieldElapsed;
 		powerUp.OnDeactivate += HandleOnShieldDeactivate;
 		powerUps.Add(powerUp);
 		
-		powerUp	= new PowerUp(twoXMultiplier, 0, true, twoXMultiplierDuration, twoXMultiplierPrice);
+		powerUp	= new PowerUp(twoXMultiplier, 0, true, twoXMultiplierUpgradeCost, twoXMultiplierDuration);
 		powerUp.OnActivate	+= HandleOnTwoXMultiplierActivate;
 		powerUp.OnElapsed	+= HandleOnTwoXMultiplierElapsed;
 		powerUp.OnDeactivate += HandleOnTwoXMultiplierDeactivate;
 		powerUps.Add(powerUp);
 		
-		powerUp	= new PowerUp(headStart, 0, true, twoXMultiplierDuration, twoXMultiplierPrice);
+		powerUp	= new PowerUp(headStart, 0, true, twoXMultiplierUpgradeCost, twoXMultiplierDuration);
 		powerUp.OnActivate	+= HandleOnHeadStartActivate;
 		powerUp.OnElapsed	+= HandleOnHeadStartElapsed;
 		powerUp.OnDeactivate += HandleOnHeadStartDeactivate;
 		powerUps.Add(powerUp);
 		
-		powerUp	= new PowerUp(shoot, 0, true, twoXMultiplierDuration, twoXMultiplierPrice);
+		powerUp	= new PowerUp(shoot, 0, true, twoXMultiplierUpgradeCost, twoXMultiplierDuration);
 		powerUp.OnActivate	+= HandleOnShootActivate;
 		powerUp.OnElapsed	+= HandleOnShootElapsed;
 		powerUp.OnDeactivate += HandleOnShootDeactivate;
