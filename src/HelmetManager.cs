@@ -88,11 +88,11 @@ public class HelmetManager: Core.Singleton<HelmetManager> {
         }
     }
 
-    void HandleOnHelmetUnlock(Helmet vehicle)
+    void HandleOnHelmetUnlock(Helmet helmet)
     {
         if (OnHelmetUnlock != null)
         {
-            OnHelmetUnlock(vehicle);
+            OnHelmetUnlock(helmet);
         }
     }
 

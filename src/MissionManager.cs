@@ -248,9 +248,8 @@ public class MissionManager : Core.Missions.MissionManagerBase {
 	
 	/// <summary>
 	/// Rebuilds every Mission from raw strings. Each value holds 19 comma-separated fields: three
-	/// tasks of six fields each (description, type, goal, update type, one-run flag, a number
-	/// passed as the Task's seventh argument), then field 18 with reward names joined by ':'. Any
-	/// existing missions are discarded first.
+	/// tasks of six fields each (description, type, goal, update type, one-run flag, skip cost),
+	/// then field 18 with reward names joined by ':'. Any existing missions are discarded first.
 	/// </summary>
 	private void CreateObjectsFromRaw( Dictionary<string,string> missionsRaw ) {
 		if( missionsRaw == null ){
@@ -273,7 +272,7 @@ public class MissionManager : Core.Missions.MissionManagerBase {
 			int stringClimb = 0;
 			// The parse needs NR_TASKS_PER_MISSION * 6 fields before index 18. With 3 tasks,
 			// fields 0 to 17 are consumed. A shorter value throws IndexOutOfRangeException, and a
-			// non-numeric goal or number throws FormatException.
+			// non-numeric goal or skip cost throws FormatException.
 			while(currentTask<NR_TASKS_PER_MISSION) {
 				
 				string tmpDescr = tmpStrs[stringClimb++];
@@ -295,23 +294,23 @@ public class MissionManager : Core.Missions.MissionManagerBase {
 				}
 				
 				stringClimb++;
-				bool tmpNotDies;
+				bool tmpInOneRun;
 				// The one-run flag is compared case-insensitively, so "TRUE", "True" and "true"
 				// all parse.
 				if( tmpStrs[stringClimb].ToLower().Equals("true") ) {
-					tmpNotDies = true ;
+					tmpInOneRun = true ;
 				}
 				else if( tmpStrs[stringClimb].ToLower().Equals("false") ){
-					tmpNotDies = false ;
+					tmpInOneRun = false ;
 				} 
 				else {
 					throw new ArgumentException("taskinOneRun");
 				}
 				
 				stringClimb++;
-				long tmpProgress = long.Parse(tmpStrs[stringClimb++]);
+				long tmpSkipCost = long.Parse(tmpStrs[stringClimb++]);
 				
-				Task task = new Task(currentTask, tmpDescr, tmpType, tmpGoal, tmpUpdateType, tmpNotDies, tmpProgress, new List<Reward>() );
+				Task task = new Task(currentTask, tmpDescr, tmpType, tmpGoal, tmpUpdateType, tmpInOneRun, tmpSkipCost, new List<Reward>() );
 				
 				task.OnSkipped += HandleOnTaskSkipped;
 				task.OnComplete += HandleOnTaskComplete;

@@ -231,14 +231,14 @@ public class RideIndiaConfig : Singleton<RideIndiaConfig>
 
         // Each entry in the Combinations map is stored under its own key as a PlayerPrefs string
         // holding that key's value.
-        var levels = gameConfig.Get<Dictionary<string, System.Object>>("Combinations");
-        var numberOfLevels = 0;
-        string[] levelsName = new string[levels.Count];
-        foreach (var level in levels.Keys)
+        var combinations = gameConfig.Get<Dictionary<string, System.Object>>("Combinations");
+        var numberOfCombinations = 0;
+        string[] combinationValues = new string[combinations.Count];
+        foreach (var combination in combinations.Keys)
         {
-            levelsName[numberOfLevels] = getString("Combinations", level);
-            saveCombinations(levelsName[numberOfLevels], level);
-            numberOfLevels++;
+            combinationValues[numberOfCombinations] = getString("Combinations", combination);
+            saveCombinations(combinationValues[numberOfCombinations], combination);
+            numberOfCombinations++;
         }
 
         Singleton<LevelManager>.Instance.OnScoreBoardDisplay();

@@ -39,20 +39,20 @@ public class VehicleManager : Core.Singleton<VehicleManager>
 	
 	private void Awake()
 	{
-		int temp = 0;
+		int ID = 0;
 		
 		this.vehicles.Clear ();
 		
 		// List of vehicles
-		this.vehicles.Add(new Vehicle(temp++, "Zoom",  new Cost (0, 0), 
+		this.vehicles.Add(new Vehicle(ID++, "Zoom",  new Cost (0, 0), 
 		                                    null));
-		this.vehicles.Add(new Vehicle(temp++, "Lamy",  new Cost (5000, 0), 
+		this.vehicles.Add(new Vehicle(ID++, "Lamy",  new Cost (5000, 0), 
 		                                    new Perks (0, 0, 2)));
-		this.vehicles.Add(new Vehicle(temp++, "BX100", new Cost (7500, 0), 
+		this.vehicles.Add(new Vehicle(ID++, "BX100", new Cost (7500, 0), 
 		                                    new Perks (0, 0, 3)));
-		this.vehicles.Add(new Vehicle(temp++, "Aktiva",  new Cost (25000, 0), 
+		this.vehicles.Add(new Vehicle(ID++, "Aktiva",  new Cost (25000, 0), 
 		                                    new Perks (0, 5, 5)));
-		this.vehicles.Add(new Vehicle(temp++, "Harvey",  new Cost (100000, 0), 
+		this.vehicles.Add(new Vehicle(ID++, "Harvey",  new Cost (100000, 0), 
 		                                    new Perks (0, 25, 25)));
 		
 		// On first run, select the first vehicle and upgrade previous settings
