@@ -27,7 +27,7 @@ public class AdPolicyManager : Singleton<AdPolicyManager>
 
 	private const string IS_REWARD_AD_ENABLED = "AdPolicyManager.IsRewardAdEnabled";
 
-	private const string IS_SaveMe_AD_ENABLED = "AdPolicyManager.IsSaveMeAdEnabled";
+	private const string IS_SAVE_ME_AD_ENABLED = "AdPolicyManager.IsSaveMeAdEnabled";
 
 	private const string RUNS_SINCE_LAST_REWARD_AD = "AdPolicyManager.RunsSinceLastRewardAd";
 
@@ -63,25 +63,25 @@ public class AdPolicyManager : Singleton<AdPolicyManager>
 
 	private void WriteToPlayerPrefs()
 	{
-		PlayerPrefs.SetInt("AdPolicyManager.RewardAdFrequencyInRuns", this.rewardAdFrequencyInRuns);
-		PlayerPrefs.SetInt("AdPolicyManager.AdsPerDay", this.adsPerDay);
-		PlayerPrefs.SetInt("AdPolicyManager.IsRewardAdEnabled", (!this.isRewardAdEnabled) ? 0 : 1);
-		PlayerPrefs.SetInt("AdPolicyManager.IsSaveMeAdEnabled", (!this.isSaveMeAdEnabled) ? 0 : 1);
-		PlayerPrefs.SetInt("AdPolicyManager.RunsSinceLastRewardAd", this.runsSinceLastRewardAd);
-		PlayerPrefs.SetString("AdPolicyManager.LastAdFinishedAt", this.lastAdFinishedAt.Ticks.ToString());
-		PlayerPrefs.SetInt("AdPolicyManager.AdsShownCount", this.adsShownCount);
+		PlayerPrefs.SetInt(REWARD_AD_FREQUENCY_IN_RUNS, this.rewardAdFrequencyInRuns);
+		PlayerPrefs.SetInt(ADS_PER_DAY, this.adsPerDay);
+		PlayerPrefs.SetInt(IS_REWARD_AD_ENABLED, (!this.isRewardAdEnabled) ? 0 : 1);
+		PlayerPrefs.SetInt(IS_SAVE_ME_AD_ENABLED, (!this.isSaveMeAdEnabled) ? 0 : 1);
+		PlayerPrefs.SetInt(RUNS_SINCE_LAST_REWARD_AD, this.runsSinceLastRewardAd);
+		PlayerPrefs.SetString(LAST_AD_FINISHED_AT, this.lastAdFinishedAt.Ticks.ToString());
+		PlayerPrefs.SetInt(ADS_SHOWN_COUNT, this.adsShownCount);
 		PlayerPrefs.Save();
 	}
 
 	private void ReadFromPlayerPrefs()
 	{
-		this.rewardAdFrequencyInRuns = PlayerPrefs.GetInt("AdPolicyManager.RewardAdFrequencyInRuns");
-		this.adsPerDay = PlayerPrefs.GetInt("AdPolicyManager.AdsPerDay");
-		this.isRewardAdEnabled = (PlayerPrefs.GetInt("AdPolicyManager.IsRewardAdEnabled") == 1);
-		this.isSaveMeAdEnabled = (PlayerPrefs.GetInt("AdPolicyManager.IsSaveMeAdEnabled") == 1);
-		this.runsSinceLastRewardAd = PlayerPrefs.GetInt("AdPolicyManager.RunsSinceLastRewardAd");
-		this.lastAdFinishedAt = new DateTime(long.Parse(PlayerPrefs.GetString("AdPolicyManager.LastAdFinishedAt", DateTime.UtcNow.ToString())));
-		this.adsShownCount = PlayerPrefs.GetInt("AdPolicyManager.AdsShownCount");
+		this.rewardAdFrequencyInRuns = PlayerPrefs.GetInt(REWARD_AD_FREQUENCY_IN_RUNS);
+		this.adsPerDay = PlayerPrefs.GetInt(ADS_PER_DAY);
+		this.isRewardAdEnabled = (PlayerPrefs.GetInt(IS_REWARD_AD_ENABLED) == 1);
+		this.isSaveMeAdEnabled = (PlayerPrefs.GetInt(IS_SAVE_ME_AD_ENABLED) == 1);
+		this.runsSinceLastRewardAd = PlayerPrefs.GetInt(RUNS_SINCE_LAST_REWARD_AD);
+		this.lastAdFinishedAt = new DateTime(long.Parse(PlayerPrefs.GetString(LAST_AD_FINISHED_AT, DateTime.UtcNow.ToString())));
+		this.adsShownCount = PlayerPrefs.GetInt(ADS_SHOWN_COUNT);
 	}
 
 	private void Start()

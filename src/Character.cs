@@ -70,7 +70,7 @@ public class Character
 			this.isUnlocked = value;
 			// The flag is keyed by id, e.g. id 3 uses "CharacterManager.IsCharacterUnlocked.3". It
 			// is saved at once, so the unlock is on disk right after it is paid for.
-			PlayerPrefs.SetInt("CharacterManager.IsCharacterUnlocked." + this.id, (!this.isUnlocked) ? 0 : 1);
+			PlayerPrefs.SetInt(PlayerPrefsStrings.IS_CHARACTER_UNLOCKED + this.id, (!this.isUnlocked) ? 0 : 1);
 			PlayerPrefs.Save();
 		}
 	}
@@ -83,7 +83,7 @@ public class Character
 		this.name = name;
 		this.price = cost;
 		this.bonus = bonus;
-		this.isUnlocked = (PlayerPrefs.GetInt("CharacterManager.IsCharacterUnlocked." + id) == 1);
+		this.isUnlocked = (PlayerPrefs.GetInt(PlayerPrefsStrings.IS_CHARACTER_UNLOCKED + id) == 1);
 	}
 
 	/// <summary>
@@ -118,7 +118,7 @@ public class Character
 
 	public void Select()
 	{
-		PlayerPrefs.SetInt("CharacterManager.SelectedCharacter", this.id);
+		PlayerPrefs.SetInt(PlayerPrefsStrings.SELECTED_CHARACTER, this.id);
 		PlayerPrefs.Save();
 	}
 

@@ -148,7 +148,7 @@ public class LevelManager : Singleton<LevelManager>
             heartCount = value;
             if (!Singleton<GameStateManager>.Instance.IsRunning)
             {
-                PlayerPrefs.SetInt("HeartCount", value);
+                PlayerPrefs.SetInt(PlayerPrefsStrings.HEART_COUNT, value);
             }
         }
     }
@@ -161,7 +161,7 @@ public class LevelManager : Singleton<LevelManager>
             mysteryBoxCount = value;
             if (!Singleton<GameStateManager>.Instance.IsRunning)
             {
-                PlayerPrefs.SetInt("MysteryBoxCount", value);
+                PlayerPrefs.SetInt(PlayerPrefsStrings.MYSTERYBOX_COUNT, value);
             }
         }
     }
@@ -404,7 +404,7 @@ public class LevelManager : Singleton<LevelManager>
         coinSpacing = PlayerPrefs.GetInt(PlayerPrefsStrings.COIN_SPACING);
 
         levels = PlayerPrefs.GetInt(PlayerPrefsStrings.LEVEL_COUNT);
-        heartCount = PlayerPrefs.GetInt("HeartCount", 1);
+        heartCount = PlayerPrefs.GetInt(PlayerPrefsStrings.HEART_COUNT, 1);
         mysteryBoxCount = PlayerPrefs.GetInt(PlayerPrefsStrings.MYSTERYBOX_COUNT, 1);
 
         speed.Clear();
@@ -421,16 +421,16 @@ public class LevelManager : Singleton<LevelManager>
         // Levels are numbered from 1 in the keys, so index 0 maps to "Level1...".
         for (int i = 0; i < levels; i++)
         {
-            speed.Add(PlayerPrefs.GetFloat("Level" + (i + 1).ToString() + "Speed"));
-            distance.Add(PlayerPrefs.GetFloat("Level" + (i + 1).ToString() + "Distance"));
-            comboSubsetStart.Add(PlayerPrefs.GetInt("Level" + (i + 1).ToString() + "ComboSubsetStart"));
-            comboSubsetEnd.Add(PlayerPrefs.GetInt("Level" + (i + 1).ToString() + "ComboSubsetEnd"));
-            skyDriveProbability.Add(PlayerPrefs.GetFloat("Level" + (i + 1).ToString() + "SkyDriveProbability"));
-            magnetProbability.Add(PlayerPrefs.GetFloat("Level" + (i + 1).ToString() + "MagnetProbability"));
-            powerUpCount.Add(PlayerPrefs.GetInt("Level" + (i + 1).ToString() + "PowerUPCount"));
-            skyDriveCount.Add(PlayerPrefs.GetInt("Level" + (i + 1).ToString() + "SkyDriveCount"));
-            heartProbability.Add(PlayerPrefs.GetFloat("Level" + (i + 1).ToString() + "HeartProbability"));
-            mysteryBoxProbability.Add(PlayerPrefs.GetFloat("Level" + (i + 1).ToString() + "MysteryBoxProbability"));
+            speed.Add(PlayerPrefs.GetFloat("Level" + (i + 1).ToString() + PlayerPrefsStrings.SPEED));
+            distance.Add(PlayerPrefs.GetFloat("Level" + (i + 1).ToString() + PlayerPrefsStrings.DISTANCE));
+            comboSubsetStart.Add(PlayerPrefs.GetInt("Level" + (i + 1).ToString() + PlayerPrefsStrings.COMBO_SUBSET_START));
+            comboSubsetEnd.Add(PlayerPrefs.GetInt("Level" + (i + 1).ToString() + PlayerPrefsStrings.COMBO_SUBSET_END));
+            skyDriveProbability.Add(PlayerPrefs.GetFloat("Level" + (i + 1).ToString() + PlayerPrefsStrings.SKYDRIVE_PROBABILITY));
+            magnetProbability.Add(PlayerPrefs.GetFloat("Level" + (i + 1).ToString() + PlayerPrefsStrings.MAGNET_PROBABILITY));
+            powerUpCount.Add(PlayerPrefs.GetInt("Level" + (i + 1).ToString() + PlayerPrefsStrings.POWERUP_COUNT));
+            skyDriveCount.Add(PlayerPrefs.GetInt("Level" + (i + 1).ToString() + PlayerPrefsStrings.SKYDRIVE_COUNT));
+            heartProbability.Add(PlayerPrefs.GetFloat("Level" + (i + 1).ToString() + PlayerPrefsStrings.HEART_PROBABILITY));
+            mysteryBoxProbability.Add(PlayerPrefs.GetFloat("Level" + (i + 1).ToString() + PlayerPrefsStrings.MYSTERYBOX_PROBABILITY));
         }
     }
     /// <summary>
@@ -457,16 +457,16 @@ public class LevelManager : Singleton<LevelManager>
 
         for (int i = 0; i < levels; i++)
         {
-            PlayerPrefs.SetFloat("Level" + (i + 1).ToString() + "Speed", speed[i]);
-            PlayerPrefs.SetFloat("Level" + (i + 1).ToString() + "Distance", distance[i]);
-            PlayerPrefs.SetInt("Level" + (i + 1).ToString() + "ComboSubsetStart", comboSubsetStart[i]);
-            PlayerPrefs.SetInt("Level" + (i + 1).ToString() + "ComboSubsetEnd", comboSubsetEnd[i]);
-            PlayerPrefs.SetFloat("Level" + (i + 1).ToString() + "SkyDriveProbability", skyDriveProbability[i]);
-            PlayerPrefs.SetFloat("Level" + (i + 1).ToString() + "MagnetProbability", magnetProbability[i]);
-            PlayerPrefs.SetInt("Level" + (i + 1).ToString() + "PowerUPCount", powerUpCount[i]);
-            PlayerPrefs.SetInt("Level" + (i + 1).ToString() + "SkyDriveCount", skyDriveCount[i]);
-            PlayerPrefs.SetFloat("Level" + (i + 1).ToString() + "HeartProbability", heartProbability[i]);
-            PlayerPrefs.SetFloat("Level" + (i + 1).ToString() + "MysteryBoxProbability", mysteryBoxProbability[i]);
+            PlayerPrefs.SetFloat("Level" + (i + 1).ToString() + PlayerPrefsStrings.SPEED, speed[i]);
+            PlayerPrefs.SetFloat("Level" + (i + 1).ToString() + PlayerPrefsStrings.DISTANCE, distance[i]);
+            PlayerPrefs.SetInt("Level" + (i + 1).ToString() + PlayerPrefsStrings.COMBO_SUBSET_START, comboSubsetStart[i]);
+            PlayerPrefs.SetInt("Level" + (i + 1).ToString() + PlayerPrefsStrings.COMBO_SUBSET_END, comboSubsetEnd[i]);
+            PlayerPrefs.SetFloat("Level" + (i + 1).ToString() + PlayerPrefsStrings.SKYDRIVE_PROBABILITY, skyDriveProbability[i]);
+            PlayerPrefs.SetFloat("Level" + (i + 1).ToString() + PlayerPrefsStrings.MAGNET_PROBABILITY, magnetProbability[i]);
+            PlayerPrefs.SetInt("Level" + (i + 1).ToString() + PlayerPrefsStrings.POWERUP_COUNT, powerUpCount[i]);
+            PlayerPrefs.SetInt("Level" + (i + 1).ToString() + PlayerPrefsStrings.SKYDRIVE_COUNT, skyDriveCount[i]);
+            PlayerPrefs.SetFloat("Level" + (i + 1).ToString() + PlayerPrefsStrings.HEART_PROBABILITY, heartProbability[i]);
+            PlayerPrefs.SetFloat("Level" + (i + 1).ToString() + PlayerPrefsStrings.MYSTERYBOX_PROBABILITY, mysteryBoxProbability[i]);
         }
 
         PlayerPrefs.Save();

@@ -141,7 +141,7 @@ public class UserInfo : Singleton<UserInfo>
 			int screenResolutionWidth = Screen.currentResolution.width;
 			int screenRefreshRate = Screen.currentResolution.refreshRate;
 			float screenDPI = Screen.dpi;
-			string chosenCity = PlayerPrefs.GetString("cityLeaderboardChosenCity");
+			string chosenCity = PlayerPrefs.GetString(CityLeaderboard.PlayerPrefsStrings.CHOSEN_CITY);
 			int numberOfFPSRuns = PlayerPrefs.GetInt(Core.FrameRate.PlayerPrefsStrings.NUMBER_OF_FPS_RUNS);
 			float maxFPS = PlayerPrefs.GetFloat(Core.FrameRate.PlayerPrefsStrings.MAX_FPS);
 			float minFPS = PlayerPrefs.GetFloat(Core.FrameRate.PlayerPrefsStrings.MIN_FPS);
