@@ -55,18 +55,18 @@ public class AdPolicyManager : Singleton<AdPolicyManager>
 
 	private int adsAvailableForThisRun;
 
-	private AdPolicyManager.AdType currentAdType;
+	private AdType currentAdType;
 
 	private DateTime lastAdFinishedAt;
 
-	public event AdPolicyManager.GenericEvent OnSaveMeAdFinished;
+	public event GenericEvent OnSaveMeAdFinished;
 
 	private void WriteToPlayerPrefs()
 	{
 		PlayerPrefs.SetInt(REWARD_AD_FREQUENCY_IN_RUNS, this.rewardAdFrequencyInRuns);
 		PlayerPrefs.SetInt(ADS_PER_DAY, this.adsPerDay);
-		PlayerPrefs.SetInt(IS_REWARD_AD_ENABLED, (!this.isRewardAdEnabled) ? 0 : 1);
-		PlayerPrefs.SetInt(IS_SAVE_ME_AD_ENABLED, (!this.isSaveMeAdEnabled) ? 0 : 1);
+		PlayerPrefs.SetInt(IS_REWARD_AD_ENABLED, this.isRewardAdEnabled ? 1 : 0);
+		PlayerPrefs.SetInt(IS_SAVE_ME_AD_ENABLED, this.isSaveMeAdEnabled ? 1 : 0);
 		PlayerPrefs.SetInt(RUNS_SINCE_LAST_REWARD_AD, this.runsSinceLastRewardAd);
 		PlayerPrefs.SetString(LAST_AD_FINISHED_AT, this.lastAdFinishedAt.Ticks.ToString());
 		PlayerPrefs.SetInt(ADS_SHOWN_COUNT, this.adsShownCount);
@@ -94,9 +94,9 @@ public class AdPolicyManager : Singleton<AdPolicyManager>
 			PlayerPrefs.SetInt("AdPolicyManager.Installed", this.version);
 			PlayerPrefs.Save();
 		}
-		Singleton<GameStateManager>.Instance.OnGameEnd += new GameStateManager.GameStages(this.HandleOnGameEnd);
-		Singleton<GameStateManager>.Instance.OnGameStart += new GameStateManager.GameStages(this.HandleOnGameStart);
-		Singleton<AdManager>.Instance.OnAdFinished += new AdManager.GenericEvent(this.HandleOnAdFinished);
+		Singleton<GameStateManager>.Instance.OnGameEnd += this.HandleOnGameEnd;
+		Singleton<GameStateManager>.Instance.OnGameStart += this.HandleOnGameStart;
+		Singleton<AdManager>.Instance.OnAdFinished += this.HandleOnAdFinished;
 		this.ReadFromPlayerPrefs();
 	}
 
@@ -105,19 +105,19 @@ public class AdPolicyManager : Singleton<AdPolicyManager>
 		// Every finished ad counts, whatever its type, toward the shared daily limit.
 		this.lastAdFinishedAt = DateTime.UtcNow;
 		this.adsShownCount++;
-		if (this.currentAdType == AdPolicyManager.AdType.RewardAd)
+		if (this.currentAdType == AdType.RewardAd)
 		{
 			this.runsSinceLastRewardAd = 0;
-			this.currentAdType = AdPolicyManager.AdType.None;
+			this.currentAdType = AdType.None;
 			// A finished reward ad pays two hearts.
 			Singleton<Wallet>.Instance.HeartCount += 2;
 			this.WriteToPlayerPrefs();
 		}
-		else if (this.currentAdType == AdPolicyManager.AdType.SaveMeAd)
+		else if (this.currentAdType == AdType.SaveMeAd)
 		{
 			// A save-me ad uses up the single ad this run allows.
 			this.adsAvailableForThisRun--;
-			this.currentAdType = AdPolicyManager.AdType.None;
+			this.currentAdType = AdType.None;
 			if (this.OnSaveMeAdFinished != null)
 			{
 				this.OnSaveMeAdFinished();
@@ -172,7 +172,7 @@ public class AdPolicyManager : Singleton<AdPolicyManager>
 		if (this.IsRewardAdReady())
 		{
 			// The type is set before ShowAd so HandleOnAdFinished knows which ad ended.
-			this.currentAdType = AdPolicyManager.AdType.RewardAd;
+			this.currentAdType = AdType.RewardAd;
 			Singleton<AdManager>.Instance.ShowAd();
 		}
 	}
@@ -181,7 +181,7 @@ public class AdPolicyManager : Singleton<AdPolicyManager>
 	{
 		if (this.IsSaveMeAdReady())
 		{
-			this.currentAdType = AdPolicyManager.AdType.SaveMeAd;
+			this.currentAdType = AdType.SaveMeAd;
 			Singleton<AdManager>.Instance.ShowAd();
 		}
 	}

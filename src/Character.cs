@@ -70,12 +70,12 @@ public class Character
 			this.isUnlocked = value;
 			// The flag is keyed by id, e.g. id 3 uses "CharacterManager.IsCharacterUnlocked.3". It
 			// is saved at once, so the unlock is on disk right after it is paid for.
-			PlayerPrefs.SetInt(PlayerPrefsStrings.IS_CHARACTER_UNLOCKED + this.id, (!this.isUnlocked) ? 0 : 1);
+			PlayerPrefs.SetInt(PlayerPrefsStrings.IS_CHARACTER_UNLOCKED + this.id, this.isUnlocked ? 1 : 0);
 			PlayerPrefs.Save();
 		}
 	}
 
-	public event Character.CharacterEvent OnCharacterUnlock;
+	public event CharacterEvent OnCharacterUnlock;
 
 	public Character(int id, string name, Cost cost, Perks bonus)
 	{
@@ -113,7 +113,7 @@ public class Character
 			}
 			return true;
 		}
-		throw new Character.NotEnoughResources();
+		throw new NotEnoughResources();
 	}
 
 	public void Select()

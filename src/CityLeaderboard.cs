@@ -41,14 +41,14 @@ public class CityLeaderboard : MonoBehaviour
 	{
 		// The time is stored as a string of minutes since the Unix epoch, because PlayerPrefs has
 		// no double type. The default "0.0" makes the first run fetch.
-		this.lastFetchedTimeStampInMinutes = double.Parse(PlayerPrefs.GetString(CityLeaderboard.PlayerPrefsStrings.LAST_FETCHED_TIMESTAMP_IN_MINUTES, "0.0"));
-		int topPlayerCount = PlayerPrefs.GetInt(CityLeaderboard.PlayerPrefsStrings.TOP_PLAYER_COUNT, 0);
+		this.lastFetchedTimeStampInMinutes = double.Parse(PlayerPrefs.GetString(PlayerPrefsStrings.LAST_FETCHED_TIMESTAMP_IN_MINUTES, "0.0"));
+		int topPlayerCount = PlayerPrefs.GetInt(PlayerPrefsStrings.TOP_PLAYER_COUNT, 0);
 		for (int i = 0; i < topPlayerCount; i++)
 		{
 			// Keys are indexed by suffix. For example, the first name is stored under
 			// "cityLeaderboardTopPlayerName0".
-			this.playerNames.Add(PlayerPrefs.GetString(CityLeaderboard.PlayerPrefsStrings.TOP_PLAYER_NAME + i));
-			this.highScores.Add(ulong.Parse(PlayerPrefs.GetString(CityLeaderboard.PlayerPrefsStrings.TOP_PLAYER_HIGH_SCORE + i, "0")));
+			this.playerNames.Add(PlayerPrefs.GetString(PlayerPrefsStrings.TOP_PLAYER_NAME + i));
+			this.highScores.Add(ulong.Parse(PlayerPrefs.GetString(PlayerPrefsStrings.TOP_PLAYER_HIGH_SCORE + i, "0")));
 		}
 	}
 
@@ -61,24 +61,24 @@ public class CityLeaderboard : MonoBehaviour
 	{
 		// The count is written with the entries so that Awake reads back exactly as many entries
 		// as were saved.
-		PlayerPrefs.SetInt(CityLeaderboard.PlayerPrefsStrings.TOP_PLAYER_COUNT, this.playerNames.Count);
+		PlayerPrefs.SetInt(PlayerPrefsStrings.TOP_PLAYER_COUNT, this.playerNames.Count);
 		for (int i = 0; i < this.playerNames.Count; i++)
 		{
-			PlayerPrefs.SetString(CityLeaderboard.PlayerPrefsStrings.TOP_PLAYER_NAME + i, this.playerNames[i]);
-			PlayerPrefs.SetString(CityLeaderboard.PlayerPrefsStrings.TOP_PLAYER_HIGH_SCORE + i, this.highScores[i].ToString());
+			PlayerPrefs.SetString(PlayerPrefsStrings.TOP_PLAYER_NAME + i, this.playerNames[i]);
+			PlayerPrefs.SetString(PlayerPrefsStrings.TOP_PLAYER_HIGH_SCORE + i, this.highScores[i].ToString());
 		}
-		PlayerPrefs.SetString(CityLeaderboard.PlayerPrefsStrings.LAST_FETCHED_TIMESTAMP_IN_MINUTES, this.lastFetchedTimeStampInMinutes.ToString());
+		PlayerPrefs.SetString(PlayerPrefsStrings.LAST_FETCHED_TIMESTAMP_IN_MINUTES, this.lastFetchedTimeStampInMinutes.ToString());
 	}
 
 
 	public void ChooseCity(string city)
 	{
-		PlayerPrefs.SetString(CityLeaderboard.PlayerPrefsStrings.CHOSEN_CITY, city);
+		PlayerPrefs.SetString(PlayerPrefsStrings.CHOSEN_CITY, city);
 	}
 
 	public void SetFetchFrequencyInMinutes(int fetchFrequencyInMinutes)
 	{
-		PlayerPrefs.SetInt(CityLeaderboard.PlayerPrefsStrings.FETCH_FREQUENCY_IN_MINUTES, fetchFrequencyInMinutes);
+		PlayerPrefs.SetInt(PlayerPrefsStrings.FETCH_FREQUENCY_IN_MINUTES, fetchFrequencyInMinutes);
 	}
 
 
@@ -88,9 +88,9 @@ public class CityLeaderboard : MonoBehaviour
 		double totalMinutes = (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMinutes;
 		double minutesSinceLastFetch = totalMinutes - this.lastFetchedTimeStampInMinutes;
 		// When no frequency is stored the threshold is 0, so every enable fetches.
-		if (minutesSinceLastFetch >= (double)PlayerPrefs.GetInt(CityLeaderboard.PlayerPrefsStrings.FETCH_FREQUENCY_IN_MINUTES, 0))
+		if (minutesSinceLastFetch >= PlayerPrefs.GetInt(PlayerPrefsStrings.FETCH_FREQUENCY_IN_MINUTES, 0))
 		{
-			string chosenCity = PlayerPrefs.GetString(CityLeaderboard.PlayerPrefsStrings.CHOSEN_CITY);
+			string chosenCity = PlayerPrefs.GetString(PlayerPrefsStrings.CHOSEN_CITY);
 			ParseQuery<ParseObject> query = ParseObject.GetQuery("UserInfo").WhereEqualTo("chosenCity", chosenCity);
 			query.Limit(NR_TOP_PLAYERS);
 			query.OrderByDescending("highScore");
@@ -105,22 +105,11 @@ public class CityLeaderboard : MonoBehaviour
 					{
 						this.playerNames.Add(parseObject.Get<string>("facebookID"));
 						this.highScores.Add(parseObject.Get<ulong>("highScore"));
-						CityLeaderboard leaderboard = this;
 						// Builds "facebookID,highScore" pairs joined by ':', e.g. "a,900:b,750:".
 						// The trailing ':' is trimmed below.
-						leaderboard.onlineData = string.Concat(new object[]
-						{
-							leaderboard.onlineData,
-							parseObject["facebookID"],
-							",",
-							parseObject["highScore"],
-							":"
-						});
+						this.onlineData += parseObject["facebookID"] + "," + parseObject["highScore"] + ":";
 					}
-					this.onlineData = this.onlineData.TrimEnd(new char[]
-					{
-						':'
-					});
+					this.onlineData = this.onlineData.TrimEnd(':');
 					// The time only advances on success, so a failed query runs again on the next
 					// enable.
 					this.lastFetchedTimeStampInMinutes = (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMinutes;
