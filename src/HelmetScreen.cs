@@ -41,12 +41,8 @@ public class HelmetScreen : MonoBehaviour {
 		helmetSelectOrCostButton.transform.position = unlockButtonPosition.transform.position ;
 	}
 	private void  OnEnable (){
-		GameObject[] helmetSelectionCircles = helmetSelectionCircle;
-		int index = 0;
-		while (index < helmetSelectionCircles.Length) {
-			GameObject singleHelmet = helmetSelectionCircles[index];
-			singleHelmet.SetActive(false);
-			index++;
+		foreach (GameObject circle in helmetSelectionCircle) {
+			circle.SetActive(false);
 		}
 		helmetNameObj.transform.position = helmetNamePosition.transform.position ;
 		helmetSelectOrCostButton.transform.position = unlockButtonPosition.transform.position ;
@@ -68,11 +64,8 @@ public class HelmetScreen : MonoBehaviour {
 		{
 			this.FixedLerp(helmetsPostions[focusedHelmetIndex]) ;
 		}
-		Touch[] touches = Input.touches;
-		int j = 0;
-        while (j < touches.Length)
+        foreach (Touch touch in Input.touches)
         {
-            Touch touch = touches[j];
             if (touch.phase == TouchPhase.Began)
             {
                 startscroll = touch.position;
@@ -87,7 +80,7 @@ public class HelmetScreen : MonoBehaviour {
                 if (Mathf.Abs(diff.x) >= 15.0f)
                 {
                     diff.x /= Mathf.Abs(diff.x);
-                    if (startscroll.y > Screen.height / 5 && startscroll.y < Screen.height / 1)
+                    if (startscroll.y > Screen.height / 5 && startscroll.y < Screen.height)
                     {
                         int nexthelmet = (int)((focusedHelmetIndex + diff.x) % Core.Singleton<HelmetManager>.Instance.Helmets.Count);
                         if (nexthelmet <= -1)
@@ -101,7 +94,6 @@ public class HelmetScreen : MonoBehaviour {
 
                 }
             }
-			j++;
 		}
 	}
 	private void  FixedLerp ( float postion   ){
@@ -123,36 +115,18 @@ public class HelmetScreen : MonoBehaviour {
 		inGameCurrencyHeart.SetActive(false);
 		helmetAddButton.SetActive(false);
 		helmetName.text = Core.Singleton<HelmetManager>.Instance.Helmets[focusedHelmetIndex].Name ;
-		GameObject[] characterModels = this.characterModels;
-		int i = 0;
-        GameObject singleModel;
-        while (i < characterModels.Length)
-        {
-            singleModel = characterModels[i];
-            singleModel.SetActive(false);
-			i++;
+		foreach (GameObject model in characterModels) {
+			model.SetActive(false);
 		}
 		characterModels[Core.Singleton<CharacterManager>.Instance.SelectedCharacter.ID].SetActive(true);
-		GameObject[] blueHelmetModels = this.blueHelmetModels;
-		int j = 0;
-		while (j < blueHelmetModels.Length) {
-			singleModel  = blueHelmetModels[j];
-			singleModel.SetActive(false);
-			j++;
+		foreach (GameObject model in blueHelmetModels) {
+			model.SetActive(false);
 		}
-		GameObject[] greenHelmetModels = this.greenHelmetModels;
-		int k=0;
-		while (k < greenHelmetModels.Length) {
-			singleModel = greenHelmetModels[k];
-			singleModel.SetActive(false);
-			k++;
+		foreach (GameObject model in greenHelmetModels) {
+			model.SetActive(false);
 		}
-		GameObject[] pinkHelmetModels = this.pinkHelmetModels;
-		int l=0;
-		while (l < pinkHelmetModels.Length) {
-			singleModel = pinkHelmetModels[l];
-			singleModel.SetActive(false);
-			l++;
+		foreach (GameObject model in pinkHelmetModels) {
+			model.SetActive(false);
 		}
 		switch (this.focusedHelmetIndex) {
         case 0:
@@ -200,11 +174,8 @@ public class HelmetScreen : MonoBehaviour {
 		Core.Singleton<HelmetManager>.Instance.SelectedHelmet = Core.Singleton<HelmetManager>.Instance.Helmets[focusedHelmetIndex] ;
 		GameAnalytics.NewDesignEvent("Events:UI Flows:Characters:Events:UI_Characters_SelectHelmet_"+focusedHelmetIndex, 1f);
 		helmetSelectOrCostButton.SetActive(false);
-		GameObject[] helmetSelectionCircles = helmetSelectionCircle;
-		int h = 0;
-		while (h < helmetSelectionCircles.Length) {
-			helmetSelectionCircles[h].SetActive(false);
-			h++;
+		foreach (GameObject circle in helmetSelectionCircle) {
+			circle.SetActive(false);
 		}
 		helmetSelectionCircle[Core.Singleton<HelmetManager>.Instance.SelectedHelmet.ID].SetActive(true);
 	}
