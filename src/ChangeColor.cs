@@ -44,7 +44,6 @@ public class ChangeColor : MonoBehaviour
             {
                 break;
             }
-            float iper = (float)(i * 1.0 / amt * 1);
 
             // Sideways speed follows sin(4π·timeAngle)·9, two full swings per second between -9
             // and 9, while forward speed stays at velocity.

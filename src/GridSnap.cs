@@ -25,7 +25,7 @@ public class GridSnap : MonoBehaviour {
         {
             bounds = distanceReferenceHS;
             distanceLimit = 60;
-            gameObject.transform.gameObject.GetComponent<Animator>().SetInteger("ScreenState", 1);
+            gameObject.GetComponent<Animator>().SetInteger("ScreenState", 1);
             
         }
         // Scoreboard screen: threshold 3 units and animator state 0. If both references are
@@ -34,7 +34,7 @@ public class GridSnap : MonoBehaviour {
         {
             bounds = distanceReference;
             distanceLimit = 3;
-            gameObject.transform.gameObject.GetComponent<Animator>().SetInteger("ScreenState", 0);
+            gameObject.GetComponent<Animator>().SetInteger("ScreenState", 0);
         }
     }
     void Start()
@@ -52,12 +52,12 @@ public class GridSnap : MonoBehaviour {
         // Closer than the limit means the item is treated as out of bounds.
         if (distance < distanceLimit) 
         { 
-           gameObject.transform.gameObject.GetComponent<Animator>().SetBool("OutOfBounds", true); 
+           gameObject.GetComponent<Animator>().SetBool("OutOfBounds", true); 
         }
         
         else
         { 
-            gameObject.transform.gameObject.GetComponent<Animator>().SetBool("OutOfBounds", false);
+            gameObject.GetComponent<Animator>().SetBool("OutOfBounds", false);
         }
       
 	}

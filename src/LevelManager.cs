@@ -277,12 +277,12 @@ public class LevelManager : Singleton<LevelManager>
         coinSpacing = 10;
 
         speed.Clear();
-        speed.Add((float)2.1);
-        speed.Add((float)2.1);
-        speed.Add((float)2.4);
-        speed.Add((float)2.7);
+        speed.Add(2.1f);
+        speed.Add(2.1f);
+        speed.Add(2.4f);
+        speed.Add(2.7f);
         speed.Add(3);
-        speed.Add((float)3.3);
+        speed.Add(3.3f);
         speed.Add(3.5f);
 
         distance.Clear();
@@ -343,34 +343,34 @@ public class LevelManager : Singleton<LevelManager>
         skyDriveProbability.Add(0);
 
         magnetProbability.Clear();
-        magnetProbability.Add((float)0.8);
-        magnetProbability.Add((float)0.8);
-        magnetProbability.Add((float)0.8);
-        magnetProbability.Add((float)0.8);
-        magnetProbability.Add((float)0.8);
-        magnetProbability.Add((float)0.8);
-        magnetProbability.Add((float)0.8);
-        magnetProbability.Add((float)0.8);
+        magnetProbability.Add(0.8f);
+        magnetProbability.Add(0.8f);
+        magnetProbability.Add(0.8f);
+        magnetProbability.Add(0.8f);
+        magnetProbability.Add(0.8f);
+        magnetProbability.Add(0.8f);
+        magnetProbability.Add(0.8f);
+        magnetProbability.Add(0.8f);
 
         heartProbability.Clear();
-        heartProbability.Add((float)0.1);
-        heartProbability.Add((float)0.1);
-        heartProbability.Add((float)0.1);
-        heartProbability.Add((float)0.1);
-        heartProbability.Add((float)0.1);
-        heartProbability.Add((float)0.1);
-        heartProbability.Add((float)0.1);
-        heartProbability.Add((float)0.1);
+        heartProbability.Add(0.1f);
+        heartProbability.Add(0.1f);
+        heartProbability.Add(0.1f);
+        heartProbability.Add(0.1f);
+        heartProbability.Add(0.1f);
+        heartProbability.Add(0.1f);
+        heartProbability.Add(0.1f);
+        heartProbability.Add(0.1f);
 
         mysteryBoxProbability.Clear();
-        mysteryBoxProbability.Add((float)0.1);
-        mysteryBoxProbability.Add((float)0.1);
-        mysteryBoxProbability.Add((float)0.1);
-        mysteryBoxProbability.Add((float)0.1);
-        mysteryBoxProbability.Add((float)0.1);
-        mysteryBoxProbability.Add((float)0.1);
-        mysteryBoxProbability.Add((float)0.1);
-        mysteryBoxProbability.Add((float)0.1);
+        mysteryBoxProbability.Add(0.1f);
+        mysteryBoxProbability.Add(0.1f);
+        mysteryBoxProbability.Add(0.1f);
+        mysteryBoxProbability.Add(0.1f);
+        mysteryBoxProbability.Add(0.1f);
+        mysteryBoxProbability.Add(0.1f);
+        mysteryBoxProbability.Add(0.1f);
+        mysteryBoxProbability.Add(0.1f);
 
         WriteToPlayerPrefs();
         PlayerPrefs.SetInt("LevelDataInitialised", 1);

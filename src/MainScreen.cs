@@ -77,7 +77,7 @@ public class MainScreen : MonoBehaviour
             timerDisplay.Length=0;
             // Fields are not zero padded, so 1 h 5 min 3 s shows as 1:5:3, and a span of a day or
             // more drops the days.
-            timerDisplay.Append(timer.Hours).Append(":").Append(timer.Minutes).Append(":").Append(timer.Seconds).ToString();
+            timerDisplay.Append(timer.Hours).Append(":").Append(timer.Minutes).Append(":").Append(timer.Seconds);
             freeGiftTimer.text = timerDisplay.ToString();
             freeGift.GetComponent<Button>().interactable = false;
             
@@ -130,7 +130,7 @@ public class MainScreen : MonoBehaviour
 
     public void OnTapToPlayClicked()
     {
-        GameAnalytics.NewDesignEvent("Events:UI Flows:Main:Flows:UI_MainScreen_TapToPlay", 1f); ;
+        GameAnalytics.NewDesignEvent("Events:UI Flows:Main:Flows:UI_MainScreen_TapToPlay", 1f);
     }
 
     public void OnFreeGiftClick()

@@ -254,7 +254,7 @@ public class RideIndiaConfig : Singleton<RideIndiaConfig>
         SmtpClient smtpServer = new SmtpClient("smtp.gmail.com");
         smtpServer.Port = 587;
         smtpServer.EnableSsl = true;
-        smtpServer.Credentials = new NetworkCredential("crash.reports@studio.example", "SMTP_PASSWORD_PLACEHOLDER") as ICredentialsByHost;
+        smtpServer.Credentials = new NetworkCredential("crash.reports@studio.example", "SMTP_PASSWORD_PLACEHOLDER");
         ServicePointManager.ServerCertificateValidationCallback = (s, certificate, chain, sslPolicyErrors) => { return sslPolicyErrors == SslPolicyErrors.None; };
         smtpServer.Send(mail);
         Debug.LogError(mail.Body);
@@ -264,7 +264,7 @@ public class RideIndiaConfig : Singleton<RideIndiaConfig>
     {
         string configUpdateStatus = "------------------------------\n";
         configUpdateStatus += "configCheckFrequencyInDays: " + PlayerPrefs.GetInt("configCheckFrequencyInDays") + "\n";
-        configUpdateStatus += "configLastCheckDate: " + PlayerPrefs.GetString("configLastCheckDate").ToString() + "\n";
+        configUpdateStatus += "configLastCheckDate: " + PlayerPrefs.GetString("configLastCheckDate") + "\n";
         Debug.Log(configUpdateStatus);
 
         for (int i = 0; i < GAME_LEVELS; i++)

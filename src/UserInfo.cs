@@ -74,7 +74,7 @@ public class UserInfo : Singleton<UserInfo>
 				// GetInt returns 0 when the key is missing, so a frequency of 0 allows a log on
 				// every scoreboard display. Example: last logged on the 1st with a frequency of 7
 				// means logging resumes from the 8th.
-				DateTime nextLogDate = userInfoLastLoggedDateTime.AddDays((double)PlayerPrefs.GetInt("userInfoLogFrequencyInDays"));
+				DateTime nextLogDate = userInfoLastLoggedDateTime.AddDays(PlayerPrefs.GetInt("userInfoLogFrequencyInDays"));
 				// The time of day is dropped, so any hour on the due day passes the comparison.
 				DateTime now = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
 				if (now.CompareTo(nextLogDate) < 0) 
@@ -220,7 +220,7 @@ public class UserInfo : Singleton<UserInfo>
 			// DUID.
 			if (DUID.Equals(string.Empty))
 			{
-				PlayerPrefs.SetString("DUID", SystemInfo.deviceUniqueIdentifier.ToString());
+				PlayerPrefs.SetString("DUID", SystemInfo.deviceUniqueIdentifier);
 				DUID = PlayerPrefs.GetString("DUID");
 			}
 

@@ -120,7 +120,7 @@ public class Wallet : Singleton<Wallet>
 			{
 				MissionManager.Instance.TrackUseHearts( heartCount - value );
 				AchievementManager.Instance.achievementHeartsUsed += (heartCount - value);
-				UserInfo.Instance.UpdateEMPsSpent(Convert.ToInt64(heartCount - value));
+				UserInfo.Instance.UpdateEMPsSpent(heartCount - value);
 			}
 			
 			heartCount = value;

@@ -78,7 +78,7 @@ namespace Core
 		}
 		
 		public void WriteToPlayerPrefs() {
-			PlayerPrefs.SetInt("PowerUp." + name.ToString() + ".UpgradeLevel", currentUpgradeLevel);
+			PlayerPrefs.SetInt("PowerUp." + name + ".UpgradeLevel", currentUpgradeLevel);
 			PlayerPrefs.Save();
 		}
 		
@@ -91,7 +91,7 @@ namespace Core
 			this.upgradeCost = upgradeCost;
 			this.duration = duration;
 
-			this.currentUpgradeLevel = PlayerPrefs.GetInt("PowerUp." + this.name.ToString() + ".UpgradeLevel", 0);
+			this.currentUpgradeLevel = PlayerPrefs.GetInt("PowerUp." + this.name + ".UpgradeLevel", 0);
 		}
 		
 		private string name = string.Empty;
