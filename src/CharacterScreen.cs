@@ -51,9 +51,9 @@ public class CharacterScreen : MonoBehaviour
 
     void OnEnable()
     {
-        foreach (GameObject character in characterSelectionCircle)
+        foreach (GameObject circle in characterSelectionCircle)
         {
-            character.SetActive(false);
+            circle.SetActive(false);
         }
         characterNameObj.transform.position = characterNamePosition.transform.position;
         // Opens focused on the current character and reselects it, so the circle matches the saved
@@ -168,9 +168,9 @@ public class CharacterScreen : MonoBehaviour
         bonusHelmetCount.gameObject.SetActive(false);
         
         characterName.text = Core.Singleton<CharacterManager>.Instance.Characters[focusedCharacterIndex].Name;
-        foreach (GameObject Character in characterModels)
+        foreach (GameObject model in characterModels)
         {
-            Character.SetActive(false);
+            model.SetActive(false);
         }
         characterModels[focusedCharacterIndex].SetActive(true);
         
@@ -250,9 +250,9 @@ public class CharacterScreen : MonoBehaviour
         Core.Singleton<CharacterManager>.Instance.SelectedCharacter = Core.Singleton<CharacterManager>.Instance.Characters[focusedCharacterIndex];
         GameAnalyticsSDK.GameAnalytics.NewDesignEvent(new System.Text.StringBuilder("Events:UI Flows:Characters:Events:UI_Characters_SelectChar_").Append(focusedCharacterIndex.ToString()).ToString(), 1f);
         characterSelectOrCostButton.SetActive(false);
-        foreach (GameObject character in characterSelectionCircle)
+        foreach (GameObject circle in characterSelectionCircle)
         {
-            character.SetActive(false);
+            circle.SetActive(false);
         }
         // The circle is indexed by character ID, so IDs must match array positions.
         characterSelectionCircle[Core.Singleton<CharacterManager>.Instance.SelectedCharacter.ID].SetActive(true);
