@@ -8,11 +8,9 @@ using Core;
 public class LocalNotificationManager : Core.Singleton<LocalNotificationManager>
 {
     //NEVER CHANGE THE ID
+    // Notification IDs 1, 2 and 3 pair with these texts, and HandleClickedNotification dispatches
+    // on the IDs.
     private const string LN_1 = "Log in now and collect a free gift!";
-    /// <summary>
-    /// Notification IDs 1, 2 and 3 pair with these texts, and HandleClickedNotification dispatches
-    /// on the IDs.
-    /// </summary>
     private const string LN_2 = "Mumbai meri jaan! Take a ride through the city now!";
     private const string LN_3 = "10 Free hearts for you! Click to collect";
 
